@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 using SaveParser;
@@ -8,8 +11,8 @@ using GalaSoft.MvvmLight.Command;
 namespace Community_Editor
 {
 	/// <summary>
-	/// Static lookup tables shared by the whole editor. Nothing here fills them, so each stays null
-	/// until it is assigned.
+	/// Static lookup tables shared by the whole editor. Load fills every one of them from the data
+	/// file shipped with the editor (Data/UILists.json), before any CoreClass is made.
 	/// </summary>
 	public class UILists
 	{
@@ -41,6 +44,21 @@ namespace Community_Editor
 		public static string[] BoonLists { get; set; }
 		public static Dictionary<string, Dictionary<string, string>> ClassLists { get; set; }
 		public static Dictionary<string, string> GunAmmo { get; set; }
+
+		/// <summary>
+		/// Sets each table above from the file's entry of the same name; a missing entry throws.
+		/// </summary>
+		public static void Load(string path)
+		{
+			var options = new JsonSerializerOptions { IncludeFields = true };
+			using (JsonDocument file = JsonDocument.Parse(File.ReadAllText(path)))
+			{
+				foreach (FieldInfo f in typeof(UILists).GetFields(BindingFlags.Public | BindingFlags.Static))
+					f.SetValue(null, file.RootElement.GetProperty(f.Name).Deserialize(f.FieldType, options));
+				foreach (PropertyInfo p in typeof(UILists).GetProperties(BindingFlags.Public | BindingFlags.Static))
+					p.SetValue(null, file.RootElement.GetProperty(p.Name).Deserialize(p.PropertyType, options));
+			}
+		}
 	}
 
 
