@@ -17,5 +17,17 @@ namespace SaveParser
 			}
 			return length > 0 ? Encoding.Latin1.GetString(bytes, 0, length - 1) : Encoding.Unicode.GetString(bytes, 0, bytes.Length - 2);
 		}
+
+		// The inverse: 0 for "" and null, ASCII text with a positive length, any other text UTF-16 with a negative one.
+		public static void WriteLengthPrefixedString(this BinaryWriter writer, string text)
+		{
+			if (string.IsNullOrEmpty(text)) {
+				writer.Write(0);
+				return;
+			}
+			bool ascii = Ascii.IsValid(text);
+			writer.Write(ascii ? text.Length + 1 : -(text.Length + 1));
+			writer.Write(ascii ? Encoding.ASCII.GetBytes(text + "\0") : Encoding.Unicode.GetBytes(text + "\0"));
+		}
 	}
 }

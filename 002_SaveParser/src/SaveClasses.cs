@@ -123,19 +123,19 @@ namespace SaveParser
 									if (reader.ReadByte() != 255) {
 										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, Value3 = reader.ReadLengthPrefixedString(), Value2 = reader.ReadLengthPrefixedString(), Value = reader.ReadLengthPrefixedString(), TheType = Convert.ToString(texttype) });
 									} else {
-										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "-5" });
+										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "-5", Value4 = Convert.ToString(texttype) });
 									}
 								} else {
 									int something = reader.ReadByte();
 									if (something == 11) {
-										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "11", Hidden = reader.ReadBytes((int)thelength - 1), Value = "CANT READ THIS YET" });
+										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "11", Hidden = reader.ReadBytes((int)thelength - 1), Value = "CANT READ THIS YET", Value4 = Convert.ToString(texttype) });
 									} else if (something == 255) {
-										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "-4" });
+										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "-4", Value4 = Convert.ToString(texttype) });
 									} else {
 										byte[] newh = reader.ReadBytes(21);
-										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, Value3 = reader.ReadLengthPrefixedString(), Value2 = reader.ReadLengthPrefixedString(), Value = reader.ReadLengthPrefixedString(), TheType = "10", Hidden = newh });
+										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, Value3 = reader.ReadLengthPrefixedString(), Value2 = reader.ReadLengthPrefixedString(), Value = reader.ReadLengthPrefixedString(), TheType = "10", Hidden = newh, Value4 = Convert.ToString(texttype) });
 										newh = reader.ReadBytes(46);
-										TheStats.Add(new SaveObject { Index = num, PropertyName = "Gender", PropertyType = arraytype, Value = Encoding.ASCII.GetString(reader.ReadBytes(1)), TheType = "10", Hidden = newh });
+										TheStats.Add(new SaveObject { Index = num, PropertyName = "Gender", PropertyType = arraytype, Value = Encoding.ASCII.GetString(reader.ReadBytes(1)), TheType = "10", Hidden = newh, Value4 = Convert.ToString(something) });
 										newh = reader.ReadBytes(16);
 										TheStats.Add(new SaveObject { Index = num, PropertyName = "Fourth Name", PropertyType = arraytype, Value3 = reader.ReadLengthPrefixedString(), Value2 = reader.ReadLengthPrefixedString(), Value = reader.ReadLengthPrefixedString(), TheType = "10", Hidden = newh });
 									}
@@ -251,8 +251,7 @@ namespace SaveParser
 									byte newbyte = reader.ReadByte();
 									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = Convert.ToString(newbyte), TheType = Convert.ToString(needsend) });
 								} else {
-									reader.ReadBytes(11);
-									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = "None", TheType = Convert.ToString(needsend) });
+									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = "None", TheType = Convert.ToString(needsend), Hidden = reader.ReadBytes(11) });
 								}
 								break;
 							case "DoubleProperty":
@@ -281,7 +280,12 @@ namespace SaveParser
 									reader.ReadBytes(9);
 								} else {
 									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type });
+									long mapstart = reader.BaseStream.Position + 1;
 									TheSubs.Add(new MapItem(num, reader, newprop));
+									if (newprop == "BuildEscrowSaves" || newprop == "ActorSceneVariantsHeard") {
+										reader.BaseStream.Position = mapstart;
+										TheStats[TheStats.Count - 1].Hidden = reader.ReadBytes((int)length);
+									}
 								}
 								break;
 							case "NameProperty":
