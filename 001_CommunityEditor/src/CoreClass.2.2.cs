@@ -60,10 +60,10 @@ namespace Community_Editor
 
                 Terminate(AcntData[0].TheSubs[i].TheSubs[0].TheSubs[j].TheStats);
                 // TheSubs[0] here is the CompletedItems item added above for this catalog.
-                for (int k = 0; k < UILists.BountyListings[keys[j]].Count(); k++)
+                for (int k = 0; k < UILists.BountyListings[keys[j]].TheList.Count(); k++)
                 {
                     AcntData[0].TheSubs[i].TheSubs[0].TheSubs[j].TheSubs[0].TheStats.Add(
-                        new SaveObject { Index = k, PropertyName = "CompletedItems", PropertyType = "AssetObjectProperty", Value = UILists.BountyListings[keys[j]][k] });
+                        new SaveObject { Index = k, PropertyName = "CompletedItems", PropertyType = "AssetObjectProperty", Value = UILists.BountyListings[keys[j]].TheList[k] });
                 }
             }
             System.Windows.MessageBox.Show("All Bounties Unlocked!");

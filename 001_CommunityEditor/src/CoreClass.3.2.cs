@@ -16,6 +16,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Clipboard = System.Windows.Clipboard;
+using Debug = SaveParser.Debug;
 
 namespace Community_Editor
 {

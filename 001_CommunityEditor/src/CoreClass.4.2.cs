@@ -154,13 +154,13 @@ namespace Community_Editor
             };
             // When locked, only one file can be picked and FileName is empty if the dialog was
             // cancelled. When unlocked, a cancel leaves FileNames empty and nothing is imported.
-            if (!IsLocked)
+            if (IsLocked != Visibility.Visible)
             {
                 ImportFile.Multiselect = true;
             }
 
             _ = ImportFile.ShowDialog();
-            if (!IsLocked)
+            if (IsLocked != Visibility.Visible)
             {
                 foreach (string s in ImportFile.FileNames)
                 {
@@ -248,7 +248,7 @@ namespace Community_Editor
                 int EquipStart = TraitStart + TraitMax;
                 if (ImportObj[EquipStart] != "-1")
                 {
-                    _ = InsertInventory(new List<string>() { ImportObj[EquipStart]});
+                    InsertInventory(new List<string>() { ImportObj[EquipStart]});
                     // Offset 1 points the slot at the last ItemOrder entry, the one
                     // InsertInventory just added.
                     AddToSurv(1, 7, 0);
@@ -256,13 +256,13 @@ namespace Community_Editor
                 EquipStart++;
                 if (ImportObj[EquipStart] != "-1")
                 {
-                    _ = InsertInventory(new List<string>() { ImportObj[EquipStart] });
+                    InsertInventory(new List<string>() { ImportObj[EquipStart] });
                     AddToSurv(1, 7, 1);
                 }
                 EquipStart++;
                 if (ImportObj[EquipStart] != "-1")
                 {
-                    _ = InsertInventory(new List<string>() { ImportObj[EquipStart] });
+                    InsertInventory(new List<string>() { ImportObj[EquipStart] });
                     AddToSurv(1, 7, 2);
                 }
                 EquipStart++;
@@ -276,7 +276,7 @@ namespace Community_Editor
                     {
                         items.Add(ImportObj[i]);
                     }
-                    _ = InsertInventory(items);
+                    InsertInventory(items);
                     // Offset 2, because after this insert the weapon's entry is second from the
                     // end of ItemOrder.
                     AddToSurv(2, 7, 3);
@@ -287,7 +287,7 @@ namespace Community_Editor
                 EquipStart++;
                 if (ImportObj[EquipStart] != "-1")
                 {
-                    _ = InsertInventory(new List<string>() { ImportObj[EquipStart] });
+                    InsertInventory(new List<string>() { ImportObj[EquipStart] });
                     AddToSurv(1, 7, 4);
                 }
                 EquipStart++;
@@ -303,9 +303,9 @@ namespace Community_Editor
                     {
                         if (GetItemType(ImportObj[EquipStart]) != "RangedWeapon")
                         {
-                            _ = InsertInventory(new List<string>() { ImportObj[EquipStart] });
+                            InsertInventory(new List<string>() { ImportObj[EquipStart] });
                             SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats.Add(new SaveObject() { Index = 0, PropertyName = "Index", PropertyType = "IntProperty", Value = Convert.ToString(ItemOrder.TheStats.Count() - 1) });
-                            _ = Terminate(SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats);
+                            Terminate(SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats);
                         }
                         else
                         {
@@ -315,16 +315,16 @@ namespace Community_Editor
                             {
                                 items.Add(ImportObj[j]);
                             }
-                            _ = InsertInventory(items);
+                            InsertInventory(items);
                             SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats.Add(new SaveObject() { Index = 0, PropertyName = "Index", PropertyType = "IntProperty", Value = Convert.ToString(ItemOrder.TheStats.Count() - 2) });
-                            _ = Terminate(SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats);
+                            Terminate(SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats);
                             EquipStart = EquipStart + count + 1;
                         }
                     }
                     else
                     {
                         SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats.Add(new SaveObject() { Index = 0, PropertyName = "Index", PropertyType = "IntProperty", Value = "-1" });
-                        _ = Terminate(SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats);
+                        Terminate(SurvObj.TheSubs[8].TheSubs[0].TheSubs[i].TheStats);
                     }
 
                     EquipStart++;
@@ -344,14 +344,14 @@ namespace Community_Editor
             }
             else
             {
-                _ = Debug.Bug("Survivors must be later than Version 4.0.26");
+                Debug.Bug("Survivors must be later than Version 4.0.26");
             }
         }
         private void AddToSurv(int offSet, int sub, int stat)
         {
             SurvObj.TheSubs[sub].TheSubs[stat].TheStats.Clear();
             SurvObj.TheSubs[sub].TheSubs[stat].TheStats.Add(new SaveObject() { Index = 0, PropertyName = "Index", PropertyType = "IntProperty", Value = Convert.ToString(ItemOrder.TheStats.Count() - offSet) });
-            _ = Terminate(SurvObj.TheSubs[sub].TheSubs[stat].TheStats);
+            Terminate(SurvObj.TheSubs[sub].TheSubs[stat].TheStats);
         }
 
         public bool BoxUnkillable
@@ -389,7 +389,7 @@ namespace Community_Editor
                     }
                     else
                     {
-                        _ = DeleteTrait("AllLeaders_Legacy_NoFatigue");
+                        DeleteTrait("AllLeaders_Legacy_NoFatigue");
                     }
 
                     OnPropertyChanged("BoxFatige");
@@ -412,7 +412,7 @@ namespace Community_Editor
                     }
                     else
                     {
-                        _ = DeleteTrait("Sickness_After_BloodPlague");
+                        DeleteTrait("Sickness_After_BloodPlague");
                     }
 
                     OnPropertyChanged("BoxPlague");
@@ -435,7 +435,7 @@ namespace Community_Editor
                     }
                     else
                     {
-                        _ = DeleteTrait("DLC4_ZedPheromone");
+                        DeleteTrait("DLC4_ZedPheromone");
                     }
 
                     OnPropertyChanged("BoxScent");
@@ -479,7 +479,7 @@ namespace Community_Editor
                     OnPropertyChanged("InventChoice");
                     // StoreInv is false only when IsInternal is set and a non-zero inventory is
                     // chosen.
-                    StoreInv = !IsInternal || value == 0;
+                    StoreInv = IsInternal != Visibility.Visible || value == 0;
                     // The item lists are rebuilt only on a real change, which keeps them tied to
                     // the current choice.
                     InitItems();

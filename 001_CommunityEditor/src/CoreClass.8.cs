@@ -15,6 +15,7 @@ using System.Xml.Serialization;
 using SaveParser;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Command;
+using Debug = SaveParser.Debug;
 
 namespace Community_Editor
 {
@@ -278,7 +279,7 @@ namespace Community_Editor
                 {
                     Directory.Delete(GBP + "saveTemp", true);
                 }
-                new Microsoft.VisualBasic.Devices.Computer().FileSystem.CopyDirectory(BP, GBP + "saveTemp", true);
+                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(BP, GBP + "saveTemp", true);
                 if (Directory.Exists(GBP + "Steam"))
                 { Directory.Delete(GBP + "Steam", true); }
                 Directory.Move(GBP + "saveTemp", GBP + "Steam");
@@ -308,7 +309,7 @@ namespace Community_Editor
                 {
                     Directory.Delete(GBP + "wgsTemp", true);
                 }
-                new Microsoft.VisualBasic.Devices.Computer().FileSystem.CopyDirectory(BP, GBP + "wgsTemp", true);
+                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(BP, GBP + "wgsTemp", true);
                 if (Directory.Exists(GBP + "wgs"))
                 { Directory.Delete(GBP + "wgs", true); }
                 Directory.Move(GBP + "wgsTemp", GBP + "wgs");
@@ -338,7 +339,7 @@ namespace Community_Editor
                 {
                     Directory.Delete(GBP + "saveTemp", true);
                 }
-                new Microsoft.VisualBasic.Devices.Computer().FileSystem.CopyDirectory(BP, GBP + "saveTemp", true);
+                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(BP, GBP + "saveTemp", true);
                 if (Directory.Exists(GBP + "Epic"))
                 { Directory.Delete(GBP + "Epic", true); }
                 Directory.Move(GBP + "saveTemp", GBP + "Epic");
@@ -586,7 +587,7 @@ namespace Community_Editor
             }
             if(ThresholdCheck != FragmentThreshold && ThresholdCheck != VersionThreshold)
             {
-                if (this.IsLocked == Visibility.Collapsed)
+                if (IsLocked == Visibility.Collapsed)
                 {
                     // Ids below VersionThreshold are treated as an old save and ids above it as a
                     // newer editor being needed. FragmentThreshold is lower but is allowed by the
