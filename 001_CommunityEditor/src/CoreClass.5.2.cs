@@ -201,10 +201,10 @@ namespace Community_Editor
             // Looks up the ammo entry linked to the gun the same way the selection does: the stack
             // index goes through AmmoOrder. That entry's class is then set to the ammo type
             // UILists.GunAmmo gives for the gun's new class. The gun's class is read from
-            // TheStats[5], so this relies on ClassIndex being the sixth stat.
+            // TheStats[6], so this relies on ClassIndex being the seventh stat.
             int AmmoIndex = AmmoOrder.IndexOf(Convert.ToInt32(theGun.TheSubs[0].TheStats[0].Value));
             CoreItem theAmmo = InvenList[InventChoice].TheSubs[TypeIndex.Count].TheSubs[AmmoIndex];
-            string ammoType = ItemClassList["RangedWeapon"][Convert.ToInt32(theGun.TheStats[5].Value)].Value;
+            string ammoType = ItemClassList["RangedWeapon"][Convert.ToInt32(theGun.TheStats[6].Value)].Value;
             theAmmo.TheStats[1].Value = ClassIndex(UILists.GunAmmo[ammoType]);
         }
 

@@ -118,7 +118,8 @@ namespace Community_Editor
 		}
 
 		/// <summary>
-		/// Builds an item entry named from theType, so "Ammo" gives "AmmoItemInstanceSave". For
+		/// Builds an item entry named like a parsed one from theType, so "Ammo" gives an
+		/// "AmmoItemInstances" element of struct "AmmoItemInstanceSave". For
 		/// Ammo, Consumable and Miscellaneous, count is the StackCount. For RangedWeapon, count is
 		/// the Index of AmmoItemInstance. For both weapon types, dura fills Durability and
 		/// PreviousMaxDurability.
@@ -127,7 +128,8 @@ namespace Community_Editor
 		{
 			public ItemTemplate(string theType, string classIndex, string count = "", string dura = "")
 			{
-				PropertyName = theType + "ItemInstanceSave";
+				PropertyName = theType + "ItemInstances";
+				PropertyType = "StructProperty";
 				SubStruct = theType + "ItemInstanceSave";
 
 				// Running Index for the next stat. ClassIndex takes it once the type branches have

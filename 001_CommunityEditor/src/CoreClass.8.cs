@@ -365,6 +365,9 @@ namespace Community_Editor
             // LoadFile).
             ButtonData = new ReadFile[5];
             CoreData = null;
+            AcntData = null;
+            EnclaveList = new ObservableCollection<EnclaveClass>();
+            InvenList = new System.Collections.Generic.List<CoreItem>();
             Properties.Settings.Default.Store = "None";
             AdvMode = Visibility.Hidden;
             CheckVersions();
@@ -384,7 +387,7 @@ namespace Community_Editor
         void Reset()
         {
             backup = true;
-            Process.Start(Application.ResourceAssembly.Location);
+            Process.Start(Environment.ProcessPath);
             Application.Current.Shutdown();
         }
         public ICommand MenuAbout { get { return new RelayCommand(() => AboutMenu()); } }
