@@ -53,6 +53,8 @@ namespace Community_Editor
             TwoBoons = BoonList.Count == 2 || CommData.TheSubs[2].TheSubs.Count == 0
                 ? Visibility.Collapsed
                 : Visibility.Visible;
+            // The labels FacModInd picks from, row for row.
+            FacModIndex = UILists.ArrayLists["FacilityModList"].Select(x => x[1]).ToArray();
         }
 
         public CoreItem FacObj

@@ -15,10 +15,14 @@ namespace Community_Editor
         public ObservableCollection<ItemClass> Items { get; set; } = new ObservableCollection<ItemClass>();
     }
 
+    /// <summary>
+    /// An enclave of the list. Its name is the first text of its entry, where InitEnclaves finds
+    /// the community's own name.
+    /// </summary>
     public class EnclaveClass
     {
         public CoreItem Item { get; set; }
-        public string ClassName { get; set; }
+        public string ClassName { get => Item.TheSubs[0].TheStats[0].Value; set => Item.TheSubs[0].TheStats[0].Value = value; }
     }
 
     /// <summary>
