@@ -6,9 +6,9 @@ namespace Community_Editor
     public static class Utils
     {
         /// <summary>
-        /// Hex text without separators, as SubToString writes it. "" gives an empty array.
+        /// Hex text without separators, as SubToString writes it. "" (a null Hidden) gives null.
         /// </summary>
-        public static byte[] StringToByteArray(string hex) => Convert.FromHexString(hex);
+        public static byte[] StringToByteArray(string hex) => hex == "" ? null : Convert.FromHexString(hex);
 
         /// <summary>
         /// The name that a Windows-store container folder or file has for these 16 bytes: the GUID
