@@ -110,7 +110,7 @@ namespace Community_Editor
             // ';' or the split on import misaligns.
             FileExport.Add(string.Join(";", thisExport.Index, thisExport.PropertyName, thisExport.PropertyType, thisExport.SubStruct, thisExport.ArrayType, thisExport.TheSubs.Count(), thisExport.TheStats.Count()));
             for (var i = 0; i < curStat.Count; i++) {
-                // A null TheType or Hidden is written as an empty field. On import it comes back
+                // A null TheType or Hidden is written as an empty field. On import TheType comes back
                 // as "" rather than null, so lookups that match TheType == null will not find
                 // imported stats. Hidden is written as hex with the dashes removed.
                 FileExport.Add(string.Join(";", curStat[i].Index, curStat[i].PropertyName, curStat[i].PropertyType, curStat[i].Value, curStat[i].Value2, curStat[i].Value3, curStat[i].Value4, curStat[i].TheType == null ? "" : curStat[i].TheType, curStat[i].Hidden == null ? "" : BitConverter.ToString(curStat[i].Hidden).Replace("-", "")));
