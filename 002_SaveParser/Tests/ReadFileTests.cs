@@ -174,14 +174,19 @@ public class ReadFileTests
 	}
 
 	[Fact]
-	public void ShortFileSetsErr()
+	public void UnreadableFileSetsErr()
 	{
-		string path = Path.GetTempFileName();
-		File.WriteAllBytes(path, new byte[612]);
+		string shortFile = Path.GetTempFileName();
+		File.WriteAllBytes(shortFile, new byte[612]);
+		string longerBlock = SaveFile(Payload);
+		byte[] bytes = File.ReadAllBytes(longerBlock);
+		BitConverter.GetBytes(bytes.Length - 612).CopyTo(bytes, 605);
+		File.WriteAllBytes(longerBlock, bytes);
 
-		var save = new ReadFile(path);
-
-		Assert.True(save.err);
-		Assert.Null(save.TheSubs);
+		foreach (string path in new[] { shortFile, longerBlock }) {
+			var save = new ReadFile(path);
+			Assert.True(save.err);
+			Assert.Null(save.TheSubs);
+		}
 	}
 }
