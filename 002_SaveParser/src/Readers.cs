@@ -11,8 +11,9 @@ namespace SaveParser
 			if (length == 0) {
 				return "";
 			}
-			byte[] bytes = length > 0 ? reader.ReadBytes(length) : reader.ReadBytes(-length * 2);
-			if (bytes.Length != (length > 0 ? length : -length * 2)) {
+			int size = length > 0 ? length : -length * 2;
+			byte[] bytes = reader.ReadBytes(size);
+			if (bytes.Length != size) {
 				throw new EndOfStreamException();
 			}
 			return length > 0 ? Encoding.Latin1.GetString(bytes, 0, length - 1) : Encoding.Unicode.GetString(bytes, 0, bytes.Length - 2);
