@@ -173,6 +173,7 @@ namespace Community_Editor
             {
                 if (string.Equals(switchitemclass, value, StringComparison.Ordinal))
                     return;
+                switchitemclass = value;
                 if (value != null)
                 {
                     string type = SelectedInvItem.Item.PropertyName.Remove(SelectedInvItem.Item.PropertyName.Length - 13);
@@ -906,6 +907,8 @@ namespace Community_Editor
                 // Rebuilds the lists first, so imports are added to the current state of the save.
                 InitItems();
                 InsertInventory(File.ReadAllLines(dlg.FileName).ToList(), InventChoice);
+                // And again after, so the imported guns' ammo links reach AmmoOrder.
+                InitItems();
                 MessageBox.Show("Items Imported!");
             }
         }

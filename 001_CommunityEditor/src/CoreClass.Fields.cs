@@ -18,7 +18,7 @@ namespace Community_Editor
         ObservableCollection<EnclaveClass> at = new ObservableCollection<EnclaveClass>();
         CoreItem au, bd, bl, bz, ca, cp, cq, cr;
         CollectionViewSource av, aw;
-        bool ax;
+        bool ax = true;
         List<CoreItem> ay = new List<CoreItem>();
         ObservableCollection<SaveObject> az;
         ObservableCollection<ItemClass> ba = new ObservableCollection<ItemClass>();
