@@ -453,10 +453,10 @@ namespace Community_Editor
                     OnPropertyChanged(nameof(BoxScent));
                     OnPropertyChanged(nameof(MenuSave));
                     OnPropertyChanged("SurvObj");
-                    // The trait view is rebound to sub 6 of the survivor, so the value set here
-                    // must not be null.
-                    SurvView.Source = survobj.TheSubs[6].TheSubs;
-                    SurvView.View.Refresh();
+                    // The trait view is rebound to sub 6 of the survivor; null (no survivor shown)
+                    // leaves it empty.
+                    SurvView.Source = survobj?.TheSubs[6].TheSubs;
+                    SurvView.View?.Refresh();
                     OnPropertyChanged(nameof(SurvTraits));
                 }
             }

@@ -493,6 +493,7 @@ namespace Community_Editor
         void SaveFile()
         {
             //Finally creates a backup folder above the modified save before writing the file
+            CoreItem shownSurv = SurvObj;
             try
             {
                 // Runs SkillAdd for each entry in EnclaveList[0].Item.TheSubs[1].TheSubs before
@@ -511,6 +512,8 @@ namespace Community_Editor
             {
                 Debug.Bug("Error adding skills: " + ex);
             }
+            // The loop moved SurvObj; the survivor the list shows is put back.
+            SurvObj = shownSurv;
             string backupFolder = "";
             // Both the chosen save and the account file (slot 4) get the current time in ticks,
             // for example 638000000000000000, written as a decimal string.
