@@ -364,6 +364,8 @@ namespace Community_Editor
             // Five slots are used, and slot 4 always holds the account file (see SaveFile and
             // LoadFile).
             ButtonData = new ReadFile[5];
+            ButtonShow = new ObservableCollection<Visibility> { Visibility.Hidden, Visibility.Hidden, Visibility.Hidden, Visibility.Hidden };
+            theFiles = new string[7];
             CoreData = null;
             AcntData = null;
             EnclaveList = new ObservableCollection<EnclaveClass>();
