@@ -13,6 +13,8 @@ namespace Community_Editor
             // The tables are filled before the CoreClass below: its constructor may already load a save.
             UILists.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Data", "UILists.json"));
 
+            // Backups and Saves.zip are written and listed relative to the working folder; the Backups window lists the program's folder.
+            System.IO.Directory.SetCurrentDirectory(System.AppContext.BaseDirectory);
             var core = new CoreClass();
             MainWindow = new MainWindow { DataContext = core };
             MainWindow.Closing += core.OnWindowClosing;
