@@ -32,7 +32,7 @@ public class ReadFileTests
 
 	static byte[] R(int n) => Enumerable.Range(1, n).Select(i => (byte)i).ToArray();
 
-	static readonly byte[] Text10 = B(2, (byte)3, R(21), "ns", "key", "Nick", R(46), (byte)'F', R(16), "", "", "Fourth");
+	static readonly byte[] Text10 = B(6, (byte)3, R(21), "ns", "key", "Nick", R(46), (byte)'F', R(16), "", "", "Fourth");
 	static readonly byte[] Elements = B(T("A", "IntProperty", B(1)), "None", T("A", "IntProperty", B(2)), "None");
 	static readonly byte[] Relations = B(0, 1, 7, "Friend");
 	static readonly byte[] Payload = B(
@@ -73,8 +73,8 @@ public class ReadFileTests
 		T("Text0", "TextProperty", B(0, (byte)0, "ns", "k0", "Zero")),
 		T("Text8", "TextProperty", B(8, (byte)0, "", "k8", "Eight")),
 		T("Text-5", "TextProperty", B(8, (byte)255)),
-		T("Text-4", "TextProperty", B(2, (byte)255)),
-		T("Text11", "TextProperty", B(2, (byte)11, R(7))),
+		T("Text-4", "TextProperty", B(1, (byte)255)),
+		T("Text11", "TextProperty", B(4, (byte)11, R(7))),
 		T("Text10", "TextProperty", Text10),
 		"None", 0);
 
