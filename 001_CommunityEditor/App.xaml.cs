@@ -13,7 +13,7 @@ namespace Community_Editor
             // The tables are filled before the CoreClass below: its constructor may already load a save.
             UILists.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Data", "UILists.json"));
 
-            // Backups and Saves.zip are written and listed relative to the working folder; the Backups window lists the program's folder.
+            // Save writes Backups and Saves.zip under the working folder, and the Backups window lists the program's folder: make them one.
             System.IO.Directory.SetCurrentDirectory(System.AppContext.BaseDirectory);
             var core = new CoreClass();
             MainWindow = new MainWindow { DataContext = core };
