@@ -182,8 +182,12 @@ public class ReadFileTests
 		byte[] bytes = File.ReadAllBytes(longerBlock);
 		BitConverter.GetBytes(bytes.Length - 612).CopyTo(bytes, 605);
 		File.WriteAllBytes(longerBlock, bytes);
+		string longerPayload = SaveFile(Payload);
+		bytes = File.ReadAllBytes(longerPayload);
+		BitConverter.GetBytes(Payload.Length + 8).CopyTo(bytes, 609);
+		File.WriteAllBytes(longerPayload, bytes);
 
-		foreach (string path in new[] { shortFile, longerBlock }) {
+		foreach (string path in new[] { shortFile, longerBlock, longerPayload }) {
 			var save = new ReadFile(path);
 			Assert.True(save.err);
 			Assert.Null(save.TheSubs);

@@ -32,7 +32,8 @@ namespace SaveParser
 			try
 			{
 				Bytes = new byte[decodedLength];
-				LZ4Codec.Decode(subInfo, 613, compressedLength, Bytes, 0, decodedLength);
+				if (LZ4Codec.Decode(subInfo, 613, compressedLength, Bytes, 0, decodedLength) != decodedLength)
+					throw new InvalidDataException();
 			}
 			catch
 			{
