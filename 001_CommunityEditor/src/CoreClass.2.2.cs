@@ -508,6 +508,8 @@ namespace Community_Editor
                     type = "DeadSurvivors";
                 }
                 CoreItem DeadSurv = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == type);
+                // Nothing is changed when that list is missing.
+                if (DeadSurv == null) return;
                 for (int i = 0; i < DeadSurv.TheSubs.Count; i++)
                 {
                     if (DeadSurv.TheSubs[i].TheSubs[0].Equals(SurvObj))

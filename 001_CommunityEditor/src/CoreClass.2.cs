@@ -271,7 +271,7 @@ namespace Community_Editor
 
         private void SkillDelete()
         {
-            if (SurvObj != null)
+            if (SurvObj != null && SkillObj != null)
             {
                 if (SurvObj.TheSubs[6].TheSubs.Count > 0)
                 {
@@ -346,7 +346,7 @@ namespace Community_Editor
                         });
                         skillGrant.TheSubs.Add(new CoreItem()
                         {
-                            Index = skillGrant.TheStats.Count, PropertyName = "SurvivorSkillSave", SubStruct = "SurvivorSkillSave"
+                            Index = skillGrant.TheStats.Count - 1, PropertyName = "SurvivorSkillSave", SubStruct = "SurvivorSkillSave"
                         });
                         // The stat order is relied on elsewhere: SkillString reads TheStats[0] as
                         // the ID and SkillLevel reads TheStats[1] as the level. The Terminator

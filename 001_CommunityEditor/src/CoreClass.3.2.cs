@@ -149,7 +149,7 @@ namespace Community_Editor
 
 		private void SkillDelete()
 		{
-			if (SurvObj != null)
+			if (SurvObj != null && SkillObj != null)
 			{
 				if (SurvObj.TheSubs[5].TheSubs.Count > 0)
 				{
@@ -209,7 +209,7 @@ namespace Community_Editor
 						});
 						SurvObj.TheSubs[5].TheSubs.Add(new CoreItem
 						{
-							Index = SurvObj.TheSubs[5].TheStats.Count,
+							Index = SurvObj.TheSubs[5].TheStats.Count - 1,
 							PropertyName = "SurvivorSkillSave",
 							SubStruct = "SurvivorSkillSave"
 						});

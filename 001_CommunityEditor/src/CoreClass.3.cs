@@ -167,7 +167,7 @@ namespace Community_Editor
             set
             {
                 if (string.Equals(switchitemclass, value, StringComparison.Ordinal)) return;
-                
+                switchitemclass = value;
                 if (value != null)
                 {
                     string temp = SelectedInvItem.Item.PropertyName.Remove(SelectedInvItem.Item.PropertyName.Length - 13);
@@ -594,7 +594,7 @@ namespace Community_Editor
 
         private void DelMods()
         {
-            if (ModObj != null)
+            if (ModObj != null && SelectedInvItem != null)
             {
                 SelectedInvItem.Item.TheSubs[1].TheStats.Remove(ModObj);
                 OnPropertyChanged("AmmoCount");

@@ -31,18 +31,19 @@ namespace Community_Editor
                 // will not line up on import.
                 for (int i = 0; i < SurvObj.TheStats.Count; i++)
                 {
-                    if (SurvObj.TheStats[i].Value != null && SurvObj.TheStats[i].Value.Contains(","))
+                    string statValue = SurvObj.TheStats[i].Value;
+                    if (statValue != null && statValue.Contains(","))
                     {
                         // Values are cut at the first comma so the line still splits into six
                         // fields. They are also cut at the first dot, so "12.75" is written as
-                        // "12".
-                        SurvObj.TheStats[i].Value = SurvObj.TheStats[i].Value.Split(',')[0];
+                        // "12". Only the exported line is cut; the survivor keeps its values.
+                        statValue = statValue.Split(',')[0];
                     }
-                    if (SurvObj.TheStats[i].Value != null && SurvObj.TheStats[i].Value.Contains("."))
+                    if (statValue != null && statValue.Contains("."))
                     {
-                        SurvObj.TheStats[i].Value = SurvObj.TheStats[i].Value.Split('.')[0];
+                        statValue = statValue.Split('.')[0];
                     }
-                    ExportObj.Add(SurvObj.TheStats[i].Index + "," + SurvObj.TheStats[i].PropertyName + "," + SurvObj.TheStats[i].PropertyType + "," + SurvObj.TheStats[i].Value + "," + SurvObj.TheStats[i].Value3 + "," + SurvObj.TheStats[i].TheType);
+                    ExportObj.Add(SurvObj.TheStats[i].Index + "," + SurvObj.TheStats[i].PropertyName + "," + SurvObj.TheStats[i].PropertyType + "," + statValue + "," + SurvObj.TheStats[i].Value3 + "," + SurvObj.TheStats[i].TheType);
                 }
                 for (int i = 0; i < 3; i++)
                 {
@@ -236,10 +237,12 @@ namespace Community_Editor
                 for (int i = 0; i < TraitMax; i++)
                 {
                     // Traits are matched by their first stat. Each trait is selected, added with
-                    // TraitAdd, then deselected, so the next pass adds only its own trait.
+                    // TraitAdd, then deselected, so the next pass adds only its own trait. A trait
+                    // missing from the list is reported and skipped.
                     if (TraitList.FirstOrDefault(y => y.TheStats[0].Value == ImportObj[i + TraitStart]) == null)
                     {
                         Debug.Bug(ImportObj[i + TraitStart]);
+                        continue;
                     }
                     TraitList.First(y => y.TheStats[0].Value == ImportObj[i + TraitStart]).IsSelected = true;
                     TraitAdd();

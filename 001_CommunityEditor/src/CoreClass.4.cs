@@ -27,13 +27,13 @@ namespace Community_Editor
                 {
                     // Each car is expected to have a dot with the same Index. The previous car's
                     // dot goes back to gray before the new car's dot is marked white.
-                    if (carobj != null) CarDots.Where(x => x.Index == carobj.Index).FirstOrDefault().TheFill = "Gray";
+                    if (carobj != null) CarDots.Where(x => x.Index == carobj.Index).FirstOrDefault()?.TheFill = "Gray";
                     carobj = value;
                     OnPropertyChanged("ClassInd");
                     OnPropertyChanged("DelCar");
                     OnPropertyChanged("RepCar");
                     OnPropertyChanged();
-                    CarDots.Where(x => x.Index == value.Index).FirstOrDefault().TheFill = "White";
+                    CarDots.Where(x => x.Index == value.Index).FirstOrDefault()?.TheFill = "White";
                     OnPropertyChanged("CarDots");
                 }
             }
@@ -316,12 +316,10 @@ namespace Community_Editor
             int index = -1;
             if (File.Exists(path + "SaveGame_Vanilla_0.sav"))
             {
-                // The slot button is shown as soon as the file exists, even if reading it then
-                // fails.
-                ButtonShow[0] = Visibility.Visible;
                 try
                 {
                     ButtonData[0] = new ReadFile(path + "SaveGame_Vanilla_0.sav");
+                    ButtonShow[0] = Visibility.Visible;
                     theFiles[0] = path + "SaveGame_Vanilla_0.sav";
                     index = 0;
                 }
@@ -329,10 +327,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Vanilla_1.sav"))
             {
-                ButtonShow[1] = Visibility.Visible;
                 try
                 {
                     ButtonData[1] = new ReadFile(path + "SaveGame_Vanilla_1.sav");
+                    ButtonShow[1] = Visibility.Visible;
                     theFiles[1] = path + "SaveGame_Vanilla_1.sav";
                     index = 1;
                 }
@@ -340,10 +338,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Vanilla_2.sav"))
             {
-                ButtonShow[2] = Visibility.Visible;
                 try
                 {
                     ButtonData[2] = new ReadFile(path + "SaveGame_Vanilla_2.sav");
+                    ButtonShow[2] = Visibility.Visible;
                     theFiles[2] = path + "SaveGame_Vanilla_2.sav";
                     index = 2;
                 }
@@ -351,10 +349,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Vanilla_3.sav"))
             {
-                ButtonShow[3] = Visibility.Visible;
                 try
                 {
                     ButtonData[3] = new ReadFile(path + "SaveGame_Vanilla_3.sav");
+                    ButtonShow[3] = Visibility.Visible;
                     theFiles[3] = path + "SaveGame_Vanilla_3.sav";
                     index = 3;
                 }
@@ -362,10 +360,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Vanilla_4.sav"))
             {
-                ButtonShow[4] = Visibility.Visible;
                 try
                 {
                     ButtonData[4] = new ReadFile(path + "SaveGame_Vanilla_4.sav");
+                    ButtonShow[4] = Visibility.Visible;
                     theFiles[4] = path + "SaveGame_Vanilla_4.sav";
                     index = 4;
                 }
@@ -373,10 +371,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Heartland_0.sav"))
             {
-                ButtonShow[5] = Visibility.Visible;
                 try
                 {
                     ButtonData[5] = new ReadFile(path + "SaveGame_Heartland_0.sav");
+                    ButtonShow[5] = Visibility.Visible;
                     theFiles[5] = path + "SaveGame_Heartland_0.sav";
                     index = 5;
                 }
@@ -395,14 +393,14 @@ namespace Community_Editor
                     // A failed account file discards every slot read so far, so the count check
                     // below opens nothing.
                     ButtonData = new ReadFile[7];
-                    ButtonShow = new ObservableCollection<Visibility>() { Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed };
+                    ButtonShow = new ObservableCollection<Visibility>() { Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed };
                 }
             }
             else
             {
                 System.Windows.MessageBox.Show("There was an error loading your account file.\nYou can load a backup to continue, a bug report on Discord would also be appreciated :(");
                 ButtonData = new ReadFile[7];
-                ButtonShow = new ObservableCollection<Visibility>() { Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed };
+                ButtonShow = new ObservableCollection<Visibility>() { Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed };
             }
 
             // Exactly two loaded entries means one save slot plus the account file, so that slot
@@ -492,10 +490,10 @@ namespace Community_Editor
             int index = -1;
             if (File.Exists(path + "SaveGame_Vanilla_0.sav"))
             {
-                ButtonShow[0] = Visibility.Visible;
                 try
                 {
                     ButtonData[0] = new ReadFile(path + "SaveGame_Vanilla_0.sav");
+                    ButtonShow[0] = Visibility.Visible;
                     theFiles[0] = path + "SaveGame_Vanilla_0.sav";
                     index = 0;
                 }
@@ -503,10 +501,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Vanilla_1.sav"))
             {
-                ButtonShow[1] = Visibility.Visible;
                 try
                 {
                     ButtonData[1] = new ReadFile(path + "SaveGame_Vanilla_1.sav");
+                    ButtonShow[1] = Visibility.Visible;
                     theFiles[1] = path + "SaveGame_Vanilla_1.sav";
                     index = 1;
                 }
@@ -514,10 +512,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Vanilla_2.sav"))
             {
-                ButtonShow[2] = Visibility.Visible;
                 try
                 {
                     ButtonData[2] = new ReadFile(path + "SaveGame_Vanilla_2.sav");
+                    ButtonShow[2] = Visibility.Visible;
                     theFiles[2] = path + "SaveGame_Vanilla_2.sav";
                     index = 2;
                 }
@@ -525,10 +523,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Vanilla_3.sav"))
             {
-                ButtonShow[3] = Visibility.Visible;
                 try
                 {
                     ButtonData[3] = new ReadFile(path + "SaveGame_Vanilla_3.sav");
+                    ButtonShow[3] = Visibility.Visible;
                     theFiles[3] = path + "SaveGame_Vanilla_3.sav";
                     index = 3;
                 }
@@ -536,10 +534,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Vanilla_4.sav"))
             {
-                ButtonShow[4] = Visibility.Visible;
                 try
                 {
                     ButtonData[4] = new ReadFile(path + "SaveGame_Vanilla_4.sav");
+                    ButtonShow[4] = Visibility.Visible;
                     theFiles[4] = path + "SaveGame_Vanilla_4.sav";
                     index = 4;
                 }
@@ -547,10 +545,10 @@ namespace Community_Editor
             }
             if (File.Exists(path + "SaveGame_Heartland_0.sav"))
             {
-                ButtonShow[5] = Visibility.Visible;
                 try
                 {
                     ButtonData[5] = new ReadFile(path + "SaveGame_Heartland_0.sav");
+                    ButtonShow[5] = Visibility.Visible;
                     theFiles[5] = path + "SaveGame_Heartland_0.sav";
                     index = 5;
                 }
@@ -567,14 +565,14 @@ namespace Community_Editor
                 {
                     System.Windows.MessageBox.Show("There was an error loading your account file.\nYou can load a backup to continue, a bug report on Discord would also be appreciated :)");
                     ButtonData = new ReadFile[7];
-                    ButtonShow = new ObservableCollection<Visibility>() { Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed };
+                    ButtonShow = new ObservableCollection<Visibility>() { Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed };
                 }
             }
             else
             {
                 System.Windows.MessageBox.Show("There was an error loading your account file.\nYou can load a backup to continue, a bug report on Discord would also be appreciated :(\n");
                 ButtonData = new ReadFile[7];
-                ButtonShow = new ObservableCollection<Visibility>() { Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed };
+                ButtonShow = new ObservableCollection<Visibility>() { Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed, Visibility.Collapsed };
             }
 
             if (ButtonData.Count(s => s != null) == 2) LoadFile(Convert.ToString(index));

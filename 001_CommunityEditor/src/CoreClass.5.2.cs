@@ -747,7 +747,7 @@ namespace Community_Editor
         // Remove individual mods from a class
         private void DelMods()
         {
-            if (ModObj != null)
+            if (ModObj != null && SelectedInvItem != null)
             {
                 // Removal is by reference, so any mod in the list can go, not just the first.
                 SelectedInvItem.Item.TheSubs[1].TheStats.Remove(ModObj); // Even if it is non-index zero

@@ -147,12 +147,13 @@ namespace Community_Editor
                 // If the account file fails, every loaded slot is dropped, because a save is never
                 // written without slot 6.
                 ButtonData = new ReadFile[7];
-                ButtonShow = new ObservableCollection<Visibility>() { Visibility.Hidden, Visibility.Hidden, Visibility.Hidden, Visibility.Hidden };
+                ButtonShow = new ObservableCollection<Visibility>() { Visibility.Hidden, Visibility.Hidden, Visibility.Hidden, Visibility.Hidden, Visibility.Hidden, Visibility.Hidden };
             }
 
-            // Exactly two filled slots means one character plus the account file, so that
-            // character opens straight away without a choice.
-            if(theFiles.Count(s => s != null) == 2)
+            // Exactly two loaded slots means one character plus the account file, so that
+            // character opens straight away without a choice. A failed account file resets
+            // ButtonData to all null, so nothing opens then.
+            if(ButtonData.Count(s => s != null) == 2)
             {
                 LoadFile(Convert.ToString(LastCharLoaded));
             }
@@ -693,6 +694,7 @@ namespace Community_Editor
                 // Save the account and save files
                 ButtonData[ButtonIndex].BuildFile(theFiles[SaveIndex]);
                 ButtonData[6].BuildFile(theFiles[6]);
+                MessageBox.Show("Game Saved");
 
                 // Sorted by the last letter of the name, then by creation time, and reversed as a
                 // whole. The result groups store letters in descending order, with the newest
@@ -711,7 +713,6 @@ namespace Community_Editor
             {
                 Debug.Bug("Error saving up: " + e);
             }
-            MessageBox.Show("Game Saved");
         }
         public ICommand LoadSave => new RelayCommand<string>(LoadFile);
         private void LoadFile(string fileCheck)

@@ -102,12 +102,12 @@ namespace Community_Editor
 
         public bool IsOutpost
         {
-            get => !FacObj.TheStats[0].Value.Contains("Outpost") && !FacObj.TheStats[0].Value.Contains("Boon");
+            get => FacObj != null && !FacObj.TheStats[0].Value.Contains("Outpost") && !FacObj.TheStats[0].Value.Contains("Boon");
         }
 
         public string FacChangeclass
         {
-            get => FacObj.TheStats[1].Value;
+            get => FacObj?.TheStats[1].Value;
             set
             {
                 if (string.Equals(FacChangeclass, value, StringComparison.Ordinal))
@@ -212,7 +212,7 @@ namespace Community_Editor
                         x.TheStats[0].Value == slotID);
                     if (slotcounter == -1)
                     {
-                        var idcounter = CoreData[0].TheSubs[5].TheSubs[1].TheSubs.Max(x => x.Index) + 1;
+                        var idcounter = CoreData[0].TheSubs[5].TheSubs[1].TheSubs.Count > 0 ? CoreData[0].TheSubs[5].TheSubs[1].TheSubs.Max(x => x.Index) + 1 : 0;
 
                         CoreData[0].TheSubs[5].TheSubs[1].TheSubs.Add(new CoreItem
                             {Index = idcounter, PropertyName = "HomesiteSlotSave", SubStruct = "HomesiteSlotSave"});
@@ -275,7 +275,7 @@ namespace Community_Editor
                 if (BoonList.Count == 0 || !BoonList[0].TheStats[0].Value.EndsWith(Convert.ToString(i)))
                 {
                     var newb = CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs[0];
-                    var chh = CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheStats.Max(y => y.Index);
+                    var chh = CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheStats.Max(y => y.Index) + 1;
                     CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheStats.Add(new SaveObject
                         {Index = chh, PropertyName = "", PropertyType = "", TheType = ""});
                     CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs.Add(new CoreItem(newb));
@@ -772,13 +772,13 @@ namespace Community_Editor
                     return;
 
                 if (carobj != null)
-                    CarDots.Where(x => x.Index == carobj.Index).FirstOrDefault().TheFill = "Gray";
+                    CarDots.Where(x => x.Index == carobj.Index).FirstOrDefault()?.TheFill = "Gray";
                 carobj = value;
                 OnPropertyChanged("ClassInd");
                 OnPropertyChanged("DelCar");
                 OnPropertyChanged("RepCar");
                 OnPropertyChanged("CarObj");
-                CarDots.Where(x => x.Index == value.Index).FirstOrDefault().TheFill = "White";
+                CarDots.Where(x => x.Index == value?.Index).FirstOrDefault()?.TheFill = "White";
                 OnPropertyChanged("CarDots");
             }
         }

@@ -163,7 +163,7 @@ namespace Community_Editor
 					TheSubs[0].TheStats.Add(new SaveObject { Index = 0, PropertyName = "Index", PropertyType = "IntProperty", Value = count });
 					Terminate(TheSubs[0].TheStats);
 
-					index += 5;
+					index += 6;
 				}
 
 				if (theType == "MeleeWeapon")
@@ -172,7 +172,7 @@ namespace Community_Editor
 					TheStats.Add(new SaveObject { Index = index + 1, PropertyName = "PreviousMaxDurability", PropertyType = "IntProperty", Value = dura });
 					TheStats.Add(new SaveObject { Index = index + 2, PropertyName = "BlowsSincePreviousStateChange", PropertyType = "IntProperty", Value = "0" });
 
-					index += 2;
+					index += 3;
 				}
 
 				TheStats.Add(new SaveObject { Index = index, PropertyName = "ClassIndex", PropertyType = "IntProperty", Value = classIndex });

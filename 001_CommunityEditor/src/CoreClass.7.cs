@@ -646,12 +646,10 @@ namespace Community_Editor
 
             if (File.Exists(accPath + "SaveGame0.sav"))
             {
-                // In the Steam loader the button is shown before the read, so it stays visible
-                // even if ReadFile throws.
-                ButtonShow[0] = Visibility.Visible;
                 try
                 {
                     ButtonData[0] = new ReadFile(accPath + "SaveGame0.sav");
+                    ButtonShow[0] = Visibility.Visible;
                     theFiles[0] = accPath + "SaveGame0.sav";
                     mostrecent = 0;
                 }
@@ -662,10 +660,10 @@ namespace Community_Editor
             }
             if (File.Exists(accPath + "SaveGame1.sav"))
             {
-                ButtonShow[1] = Visibility.Visible;
                 try
                 {
                     ButtonData[1] = new ReadFile(accPath + "SaveGame1.sav");
+                    ButtonShow[1] = Visibility.Visible;
                     theFiles[1] = accPath + "SaveGame1.sav";
                     mostrecent = 1;
                 }
@@ -677,10 +675,10 @@ namespace Community_Editor
 
             if (File.Exists(accPath + "SaveGame2.sav"))
             {
-                ButtonShow[2] = Visibility.Visible;
                 try
                 {
                     ButtonData[2] = new ReadFile(accPath + "SaveGame2.sav");
+                    ButtonShow[2] = Visibility.Visible;
                     theFiles[2] = accPath + "SaveGame2.sav";
                     mostrecent = 2;
                 }
@@ -692,10 +690,10 @@ namespace Community_Editor
 
             if (File.Exists(accPath + "SaveGame3.sav"))
             {
-                ButtonShow[3] = Visibility.Visible;
                 try
                 {
                     ButtonData[3] = new ReadFile(accPath + "SaveGame3.sav");
+                    ButtonShow[3] = Visibility.Visible;
                     theFiles[3] = accPath + "SaveGame3.sav";
                     mostrecent = 3;
                 }
@@ -897,9 +895,10 @@ namespace Community_Editor
                 };
             }
 
-            // Exactly two non-null paths means one save plus the account file. That single save is
-            // opened directly, and mostrecent is its slot.
-            if (theFiles.Count(s => s != null) == 2)
+            // Exactly two loaded entries means one save plus the account file. That single save is
+            // opened directly, and mostrecent is its slot. A failed account file resets ButtonData
+            // to all null, so nothing opens then.
+            if (ButtonData.Count(s => s != null) == 2)
             {
 
                 LoadFile(Convert.ToString(mostrecent));

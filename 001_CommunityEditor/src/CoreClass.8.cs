@@ -559,6 +559,7 @@ namespace Community_Editor
                 //Using the buttondata array because it correspond with subcore indexing, though may already be the case
                 ButtonData[ButtonIndex].BuildFile(theFiles[SaveIndex]);
                 ButtonData[4].BuildFile(theFiles[4]);
+                System.Windows.MessageBox.Show("Game Saved");
                 //Update Backups folder view
                 Subdirs = new ObservableCollection<string>(new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory + @"\Backups")
     .EnumerateDirectories()
@@ -572,8 +573,6 @@ namespace Community_Editor
             {
                 Debug.Bug("Error saving up: " + ex);
             }
-
-            System.Windows.MessageBox.Show("Game Saved");
         }
         public ICommand LoadSave { get { return new RelayCommand<string>((fileCheck) => LoadFile(fileCheck)); } }
         //Load the save file info into session here

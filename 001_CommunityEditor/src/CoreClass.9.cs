@@ -85,8 +85,9 @@ namespace Community_Editor
         public void ExpoSub() {
             var saveFileDialog = new Microsoft.Win32.SaveFileDialog();
             saveFileDialog.ShowDialog();
-            // FileName stays empty when the dialog is cancelled, so nothing is written.
-            if (saveFileDialog.FileName != "")
+            // FileName stays empty when the dialog is cancelled; then, or with no section selected,
+            // nothing is written.
+            if (saveFileDialog.FileName != "" && SelectedSection != null)
             {
                 // SubToString only appends, so the list is reset before each export.
                 FileExport = new List<string>();
@@ -708,7 +709,7 @@ namespace Community_Editor
                 });
                 // The flag name is also recorded in this separate name list.
                 MapData.TheSubs[10].TheSubs[1].TheStats.Add(new SaveObject {
-                    Index = MapData.TheSubs[10].TheSubs[1].TheStats.Count > 0 ? MapData.TheSubs[10].TheSubs[1].TheStats.Max(x => x.Index) : 0,
+                    Index = MapData.TheSubs[10].TheSubs[1].TheStats.Count > 0 ? MapData.TheSubs[10].TheSubs[1].TheStats.Max(x => x.Index) + 1 : 0,
                     PropertyName = "StoryMapPropertyNames",
                     PropertyType = "NameProperty",
                     Value = "GLOBAL_EnableBloaterHarvest"
@@ -753,7 +754,7 @@ namespace Community_Editor
                     ArrayType = "StrProperty"
                 });
                 MapData.TheSubs[10].TheSubs[1].TheStats.Add(new SaveObject {
-                    Index = MapData.TheSubs[10].TheSubs[1].TheStats.Count > 0 ? MapData.TheSubs[10].TheSubs[1].TheStats.Max(x => x.Index) : 0,
+                    Index = MapData.TheSubs[10].TheSubs[1].TheStats.Count > 0 ? MapData.TheSubs[10].TheSubs[1].TheStats.Max(x => x.Index) + 1 : 0,
                     PropertyName = "StoryMapPropertyNames",
                     PropertyType = "NameProperty",
                     Value = "GLOBAL_PostWallTutorialMission"

@@ -81,8 +81,9 @@ namespace Community_Editor
         {
             Microsoft.Win32.SaveFileDialog saveDlg = new Microsoft.Win32.SaveFileDialog();
             saveDlg.ShowDialog();
-            // FileName stays empty when the dialog is cancelled, and then nothing is written.
-            if (saveDlg.FileName != "")
+            // FileName stays empty when the dialog is cancelled; then, or with no section selected,
+            // nothing is written.
+            if (saveDlg.FileName != "" && SelectedSection != null)
             {
                 // The static buffer is rebuilt for each export because SubToString only appends to
                 // it.
@@ -592,7 +593,7 @@ namespace Community_Editor
                 newItem.TheSubs.Add(new CoreItem(){Index = 2, PropertyName = "PropertyDebugHistory", ArrayType = "StrProperty"});
 
                 // The flag name is also recorded under StoryMapPropertyNames.
-                MapData.TheSubs[10].TheSubs[1].TheStats.Add(new SaveObject(){Index = MapData.TheSubs[10].TheSubs[1].TheStats.Count > 0 ? MapData.TheSubs[10].TheSubs[1].TheStats.Max(x => x.Index) : 0, PropertyName = "StoryMapPropertyNames", PropertyType = "NameProperty", Value = "GLOBAL_EnableBloaterHarvest"});
+                MapData.TheSubs[10].TheSubs[1].TheStats.Add(new SaveObject(){Index = MapData.TheSubs[10].TheSubs[1].TheStats.Count > 0 ? MapData.TheSubs[10].TheSubs[1].TheStats.Max(x => x.Index) + 1 : 0, PropertyName = "StoryMapPropertyNames", PropertyType = "NameProperty", Value = "GLOBAL_EnableBloaterHarvest"});
             }
             //If the tutorial story element has not been set
             if (MapData.TheSubs[16].TheSubs.FirstOrDefault(x => x.TheStats[0].Value == "GLOBAL_PostWallTutorialMission") == null)
@@ -607,7 +608,7 @@ namespace Community_Editor
                 Terminate(newItem.TheStats);
                 newItem.TheSubs.Add(new CoreItem(){Index = 2, PropertyName = "PropertyDebugHistory", ArrayType = "StrProperty"});
                 
-                MapData.TheSubs[10].TheSubs[1].TheStats.Add(new SaveObject(){Index = MapData.TheSubs[10].TheSubs[1].TheStats.Count > 0 ? MapData.TheSubs[10].TheSubs[1].TheStats.Max(x => x.Index) : 0, PropertyName = "StoryMapPropertyNames", PropertyType = "NameProperty", Value = "GLOBAL_PostWallTutorialMission"});
+                MapData.TheSubs[10].TheSubs[1].TheStats.Add(new SaveObject(){Index = MapData.TheSubs[10].TheSubs[1].TheStats.Count > 0 ? MapData.TheSubs[10].TheSubs[1].TheStats.Max(x => x.Index) + 1 : 0, PropertyName = "StoryMapPropertyNames", PropertyType = "NameProperty", Value = "GLOBAL_PostWallTutorialMission"});
             }
         }
 
