@@ -431,7 +431,7 @@ namespace Community_Editor
 		{
 			// One filter string serves both the catalogue view and the survivor's trait view.
 			TraitView.View.Refresh();
-			SurvView.View.Refresh();
+			SurvView.View?.Refresh();
 		}
 
 		public ICollectionView AllTraits => TraitView.View;
