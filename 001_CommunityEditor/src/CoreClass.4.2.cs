@@ -343,6 +343,8 @@ namespace Community_Editor
                 // A counter of 57 gives this survivor 57 and leaves 58.
                 EncObj.TheSubs[EncSub].TheSubs.Last().TheStats[0].Value = Convert.ToString(AcntData[0].TheStats[0].Value);
                 AcntData[0].TheStats[0].Value = Convert.ToString(Convert.ToInt32(AcntData[0].TheStats[0].Value) + 1);
+                // The item lists are rebuilt so the imported guns' ammo links reach AmmoOrder.
+                InitItems();
                 OnPropertyChanged("SurvivorList");
             }
             else
