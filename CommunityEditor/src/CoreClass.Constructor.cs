@@ -20,7 +20,7 @@ namespace Community_Editor
         public static Dictionary<string, ObservableCollection<SaveObject>> ItemClassList { get; set; } = new Dictionary<string, ObservableCollection<SaveObject>>();
 
         /// <summary>
-        /// Static defaults: only the public flag starts Visible. theUtility reads these flags when
+        /// Static defaults: only the public flag starts Visible. _ceVersion reads these flags when
         /// an instance is created.
         /// </summary>
         public static Visibility IsLocked { get; set; } = Visibility.Collapsed;
@@ -204,7 +204,7 @@ namespace Community_Editor
 
 		int Level = 1;
 		List<SaveParser.CoreItem> BoonList = new List<SaveParser.CoreItem>();
-		string[] TheMissions = new string[] { "EFacilityState::Completed", "EFacilityState::Damaged", "EFacilityState::Building" };
+		string[] _facCondition = new string[] { "EFacilityState::Completed", "EFacilityState::Damaged", "EFacilityState::Building" };
 		ObservableCollection<Marker> _plotCache = new ObservableCollection<Marker>();
 		ObservableCollection<SaveParser.CoreItem> _enclaveBoons = new ObservableCollection<SaveParser.CoreItem>();
 		ObservableCollection<SaveParser.CoreItem> _enclaveOutposts = new ObservableCollection<SaveParser.CoreItem>();
@@ -221,7 +221,7 @@ namespace Community_Editor
 		/// Built once per instance from the static flags, so later flag changes do not update it.
 		/// With only IsLocked Visible, it reads "Version 4.2.0 Unlocked".
 		/// </summary>
-		string theUtility = "Version 4.2.0" + (IsLocked == Visibility.Visible ? " Unlocked" : "") + (IsInternal == Visibility.Visible ? " Internal" : "") +(IsPrivate == Visibility.Visible ? " PRIVATE MODE" : "");
+		string _ceVersion = "Version 4.2.0" + (IsLocked == Visibility.Visible ? " Unlocked" : "") + (IsInternal == Visibility.Visible ? " Internal" : "") +(IsPrivate == Visibility.Visible ? " PRIVATE MODE" : "");
 
 		ObservableCollection<Visibility> MapBasicVisibility = new ObservableCollection<Visibility> { Visibility.Hidden, Visibility.Hidden, Visibility.Hidden, Visibility.Hidden, Visibility.Hidden, Visibility.Hidden };
 
@@ -235,6 +235,6 @@ namespace Community_Editor
 		/// <summary>
 		/// Ends with a label, so callers add the code after it.
 		/// </summary>
-		string OutpostDataNotFound = "There was an error detecting your saves\nEnsure the game is installed on this PC\nand played recently to create and sync your saves\n\nError code: ";
+		string _pirateMsg = "There was an error detecting your saves\nEnsure the game is installed on this PC\nand played recently to create and sync your saves\n\nError code: ";
 	}
 }

@@ -59,13 +59,13 @@ namespace Community_Editor
 
         public CoreItem FacObj
         {
-            get => bl;
+            get => _facObj;
             set
             {
-                if (Equals(bl, value))
+                if (Equals(_facObj, value))
                     return;
 
-                bl = value;
+                _facObj = value;
                 OnPropertyChanged("IsOutpost");
                 OnPropertyChanged("FacChangeclass");
                 OnPropertyChanged("FacModInd");
@@ -76,26 +76,26 @@ namespace Community_Editor
 
         public ObservableCollection<CoreItem> FacilityList
         {
-            get => bm;
+            get => _facilityList;
             set
             {
-                if (Equals(bm, value))
+                if (Equals(_facilityList, value))
                     return;
 
-                bm = value;
+                _facilityList = value;
                 OnPropertyChanged("FacilityList");
             }
         }
 
         public string[] FacCondition
         {
-            get => bn;
+            get => _facCondition;
             set
             {
-                if (Equals(bn, value))
+                if (Equals(_facCondition, value))
                     return;
 
-                bn = value;
+                _facCondition = value;
                 OnPropertyChanged("FacCondition");
             }
         }
@@ -172,13 +172,13 @@ namespace Community_Editor
 
         public string[] FacModIndex
         {
-            get => bo;
+            get => _facModIndex;
             set
             {
-                if (Equals(bo, value))
+                if (Equals(_facModIndex, value))
                     return;
 
-                bo = value;
+                _facModIndex = value;
                 OnPropertyChanged("FacModIndex");
             }
         }
@@ -256,13 +256,13 @@ namespace Community_Editor
 
         public Visibility TwoBoons
         {
-            get => bp;
+            get => _twoBoons;
             set
             {
-                if (bp == value)
+                if (_twoBoons == value)
                     return;
 
-                bp = value;
+                _twoBoons = value;
                 OnPropertyChanged("TwoBoons");
             }
         }
@@ -326,13 +326,13 @@ namespace Community_Editor
 
         public ObservableCollection<Marker> MapDots
         {
-            get => bq;
+            get => _mapDots;
             set
             {
-                if (Equals(bq, value))
+                if (Equals(_mapDots, value))
                     return;
 
-                bq = value;
+                _mapDots = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -410,13 +410,13 @@ namespace Community_Editor
 
         public ObservableCollection<CoreItem> TheInfests
         {
-            get => br;
+            get => _theInfests;
             set
             {
-                if (Equals(br, value))
+                if (Equals(_theInfests, value))
                     return;
 
-                br = value;
+                _theInfests = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -450,13 +450,13 @@ namespace Community_Editor
 
         public ObservableCollection<CoreItem> TheDrops
         {
-            get => bs;
+            get => _theDrops;
             set
             {
-                if (Equals(bs, value))
+                if (Equals(_theDrops, value))
                     return;
 
-                bs = value;
+                _theDrops = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -484,13 +484,13 @@ namespace Community_Editor
 
         public ObservableCollection<CoreItem> TheDead
         {
-            get => bt;
+            get => _theDead;
             set
             {
-                if (Equals(bt, value))
+                if (Equals(_theDead, value))
                     return;
 
-                bt = value;
+                _theDead = value;
                 OnPropertyChanged("TheDead");
             }
         }
@@ -512,13 +512,13 @@ namespace Community_Editor
 
         public ObservableCollection<CoreItem> TheEncs
         {
-            get => bu;
+            get => _theEncs;
             set
             {
-                if (Equals(bu, value))
+                if (Equals(_theEncs, value))
                     return;
 
-                bu = value;
+                _theEncs = value;
                 OnPropertyChanged("TheEncs");
             }
         }
@@ -545,13 +545,13 @@ namespace Community_Editor
 
         public string MapName
         {
-            get => bv;
+            get => _mapName;
             set
             {
-                if (string.Equals(bv, value, StringComparison.Ordinal))
+                if (string.Equals(_mapName, value, StringComparison.Ordinal))
                     return;
 
-                bv = value;
+                _mapName = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -727,13 +727,13 @@ namespace Community_Editor
 
         public ObservableCollection<CoreItem> TheCars
         {
-            get => bw;
+            get => _theCars;
             set
             {
-                if (Equals(bw, value))
+                if (Equals(_theCars, value))
                     return;
 
-                bw = value;
+                _theCars = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -746,13 +746,13 @@ namespace Community_Editor
 
         public ObservableCollection<Marker> CarDots
         {
-            get => bx;
+            get => _carDots;
             set
             {
-                if (Equals(bx, value))
+                if (Equals(_carDots, value))
                     return;
 
-                bx = value;
+                _carDots = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");

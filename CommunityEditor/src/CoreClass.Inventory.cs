@@ -106,12 +106,12 @@ namespace Community_Editor
         /// </summary>
         public ObservableCollection<SaveObject> GunModList
         {
-            get { return az; }
+            get { return _gunModList; }
             set
             {
-                if (Equals(az, value))
+                if (Equals(_gunModList, value))
                     return;
-                az = value;
+                _gunModList = value;
                 // AmmoCount is computed from this list, so it must be re-raised whenever the list
                 // is replaced.
                 OnPropertyChanged("AmmoCount");
@@ -124,12 +124,12 @@ namespace Community_Editor
         /// </summary>
         public ObservableCollection<ItemClass> InventoryList
         {
-            get { return ba; }
+            get { return _inventoryList; }
             set
             {
-                if (Equals(ba, value))
+                if (Equals(_inventoryList, value))
                     return;
-                ba = value;
+                _inventoryList = value;
                 OnPropertyChanged("ExportSurv");
                 OnPropertyChanged("ImportSurv");
                 OnPropertyChanged("DupeItem");
@@ -153,12 +153,12 @@ namespace Community_Editor
         /// </summary>
         public Dictionary<string, string> ItemClassChange
         {
-            get { return bb; }
+            get { return _itemClassChange; }
             set
             {
-                if (Equals(bb, value))
+                if (Equals(_itemClassChange, value))
                     return;
-                bb = value;
+                _itemClassChange = value;
                 OnPropertyChanged("ItemClassChange");
             }
         }
@@ -214,12 +214,12 @@ namespace Community_Editor
         /// </summary>
         public string AmountText
         {
-            get { return bc; }
+            get { return _amountText; }
             set
             {
-                if (string.Equals(bc, value, StringComparison.Ordinal))
+                if (string.Equals(_amountText, value, StringComparison.Ordinal))
                     return;
-                bc = value;
+                _amountText = value;
                 OnPropertyChanged("AmountText");
             }
         }
@@ -229,12 +229,12 @@ namespace Community_Editor
         /// </summary>
         public CoreItem ItemAmount
         {
-            get { return bd; }
+            get { return _itemAmount; }
             set
             {
-                if (Equals(bd, value))
+                if (Equals(_itemAmount, value))
                     return;
-                bd = value;
+                _itemAmount = value;
                 OnPropertyChanged("ItemAmount");
             }
         }
@@ -244,12 +244,12 @@ namespace Community_Editor
         /// </summary>
         public Visibility AmountVis
         {
-            get { return be; }
+            get { return _amountVis; }
             set
             {
-                if (be == value)
+                if (_amountVis == value)
                     return;
-                be = value;
+                _amountVis = value;
                 OnPropertyChanged("AmountVis");
             }
         }
@@ -259,12 +259,12 @@ namespace Community_Editor
         /// </summary>
         public SaveObject ItemDura
         {
-            get { return bf; }
+            get { return _itemDura; }
             set
             {
-                if (Equals(bf, value))
+                if (Equals(_itemDura, value))
                     return;
-                bf = value;
+                _itemDura = value;
                 OnPropertyChanged("ItemDura");
             }
         }
@@ -274,12 +274,12 @@ namespace Community_Editor
         /// </summary>
         public SaveObject MaxItemDura
         {
-            get { return bg; }
+            get { return _maxItemDura; }
             set
             {
-                if (Equals(bg, value))
+                if (Equals(_maxItemDura, value))
                     return;
-                bg = value;
+                _maxItemDura = value;
                 OnPropertyChanged("MaxItemDura");
             }
         }
@@ -289,12 +289,12 @@ namespace Community_Editor
         /// </summary>
         public Visibility DuraVis
         {
-            get { return bh; }
+            get { return _duraVis; }
             set
             {
-                if (bh == value)
+                if (_duraVis == value)
                     return;
-                bh = value;
+                _duraVis = value;
                 OnPropertyChanged("DuraVis");
             }
         }
@@ -597,12 +597,12 @@ namespace Community_Editor
         /// </summary>
         public SaveObject ModObj
         {
-            get { return bi; }
+            get { return _modObj; }
             set
             {
-                if (Equals(bi, value))
+                if (Equals(_modObj, value))
                     return;
-                bi = value;
+                _modObj = value;
                 OnPropertyChanged("ModChange");
                 OnPropertyChanged("DelMod");
                 OnPropertyChanged("ModObj");
@@ -644,12 +644,12 @@ namespace Community_Editor
         /// </summary>
         public int ModAddCount
         {
-            get { return bj; }
+            get { return _modAddCount; }
             set
             {
-                if (bj == value)
+                if (_modAddCount == value)
                     return;
-                bj = value;
+                _modAddCount = value;
                 OnPropertyChanged("AddMod");
                 OnPropertyChanged("ModAddCount");
             }
@@ -660,12 +660,12 @@ namespace Community_Editor
         /// </summary>
         public string ModAddClass
         {
-            get { return bk; }
+            get { return _modAddClass; }
             set
             {
-                if (string.Equals(bk, value, StringComparison.Ordinal))
+                if (string.Equals(_modAddClass, value, StringComparison.Ordinal))
                     return;
-                bk = value;
+                _modAddClass = value;
                 OnPropertyChanged("AddMod");
                 OnPropertyChanged("ModAddClass");
             }

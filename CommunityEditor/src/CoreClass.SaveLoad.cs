@@ -27,11 +27,11 @@ namespace Community_Editor
         /// </summary>
         public ObservableCollection<CoreItem> AcntData
         {
-            get { return cn; }
+            get { return _acntData; }
             set
             {
-                if (object.Equals(cn, value)) return;
-                cn = value;
+                if (object.Equals(_acntData, value)) return;
+                _acntData = value;
                 OnPropertyChanged("UnlockBounties");
                 OnPropertyChanged("UnlockOutfits");
                 OnPropertyChanged("UnlockBoons");
@@ -44,11 +44,11 @@ namespace Community_Editor
 
         public ObservableCollection<CoreItem> CoreData
         {
-            get { return co; }
+            get { return _coreData; }
             set
             {
-                if (object.Equals(co, value)) return;
-                co = value;
+                if (object.Equals(_coreData, value)) return;
+                _coreData = value;
                 OnPropertyChanged("RadioCooldownButton");
                 OnPropertyChanged("RadioButton");
                 OnPropertyChanged("TheTime");
@@ -67,11 +67,11 @@ namespace Community_Editor
 
         public CoreItem SelectedSection
         {
-            get { return cp; }
+            get { return _selectedSection; }
             set
             {
-                if (object.Equals(cp, value)) return;
-                cp = value;
+                if (object.Equals(_selectedSection, value)) return;
+                _selectedSection = value;
                 OnPropertyChanged("ExportSub");
                 OnPropertyChanged("ImportSub");
                 OnPropertyChanged("SelectedSection");
@@ -80,11 +80,11 @@ namespace Community_Editor
 
         public CoreItem MapData
         {
-            get { return cq; }
+            get { return _mapData; }
             set
             {
-                if (object.Equals(cq, value)) return;
-                cq = value;
+                if (object.Equals(_mapData, value)) return;
+                _mapData = value;
                 OnPropertyChanged("MapButton");
                 OnPropertyChanged("HarvestEnable");
                 OnPropertyChanged("MapBack");
@@ -100,11 +100,11 @@ namespace Community_Editor
 
         public CoreItem CommData
         {
-            get { return cr; }
+            get { return _commData; }
             set
             {
-                if (object.Equals(cr, value)) return;
-                cr = value;
+                if (object.Equals(_commData, value)) return;
+                _commData = value;
                 OnPropertyChanged("DaysSurv");
                 OnPropertyChanged("NDaysSurv");
                 OnPropertyChanged("Graves");
@@ -136,12 +136,12 @@ namespace Community_Editor
 
         public Visibility AcntMode
         {
-            get { return cs; }
+            get { return _acntMode; }
             set
             {
-                if (cs == value)
+                if (_acntMode == value)
                     return;
-                cs = value;
+                _acntMode = value;
                 OnPropertyChanged("AcntMode2");
                 OnPropertyChanged("SwitchAcnt");
                 OnPropertyChanged("AcntMode");
@@ -161,12 +161,12 @@ namespace Community_Editor
 
         public Visibility AdvMode
         {
-            get { return ct; }
+            get { return _advMode; }
             set
             {
-                if (ct == value)
+                if (_advMode == value)
                     return;
-                ct = value;
+                _advMode = value;
                 OnPropertyChanged("BasicMode");
                 OnPropertyChanged("AdvMode");
             }
@@ -180,12 +180,12 @@ namespace Community_Editor
 
         public Visibility PirateMode
         {
-            get { return cu; }
+            get { return _pirateMode; }
             set
             {
-                if (cu == value)
+                if (_pirateMode == value)
                     return;
-                cu = value;
+                _pirateMode = value;
                 OnPropertyChanged("BasicMode");
                 OnPropertyChanged("PirateMode");
             }
@@ -193,12 +193,12 @@ namespace Community_Editor
 
         public Visibility BrokenMode
         {
-            get { return cv; }
+            get { return _brokenMode; }
             set
             {
-                if (cv == value)
+                if (_brokenMode == value)
                     return;
-                cv = value;
+                _brokenMode = value;
                 OnPropertyChanged("BasicMode");
                 OnPropertyChanged("BrokenMode");
             }
@@ -223,11 +223,11 @@ namespace Community_Editor
 
         public ObservableCollection<string> Subdirs
         {
-            get { return cw; }
+            get { return _subdirs; }
             set
             {
-                if (object.Equals(cw, value)) return;
-                cw = value;
+                if (object.Equals(_subdirs, value)) return;
+                _subdirs = value;
                 OnPropertyChanged("Subdirs");
             }
         }
@@ -396,12 +396,12 @@ namespace Community_Editor
 
         public string AboutText
         {
-            get { return cx; }
+            get { return _aboutText; }
             set
             {
-                if (string.Equals(cx, value, StringComparison.Ordinal))
+                if (string.Equals(_aboutText, value, StringComparison.Ordinal))
                     return;
-                cx = value;
+                _aboutText = value;
                 OnPropertyChanged("AboutText");
             }
         }
@@ -424,12 +424,12 @@ namespace Community_Editor
 
         public string PirateMsg
         {
-            get { return cy; }
+            get { return _pirateMsg; }
             set
             {
-                if (string.Equals(cy, value, StringComparison.Ordinal))
+                if (string.Equals(_pirateMsg, value, StringComparison.Ordinal))
                     return;
-                cy = value;
+                _pirateMsg = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");

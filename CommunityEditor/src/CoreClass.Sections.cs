@@ -283,12 +283,12 @@ namespace Community_Editor
         }
 
         private ObservableCollection<CoreItem> TheWalls {
-            get { return an; }
+            get { return _theWalls; }
             set {
-                if (Equals(an, value)) {
+                if (Equals(_theWalls, value)) {
                     return;
                 }
-                an = value;
+                _theWalls = value;
                 // Changing this collection also re-raises the listed command and check names so
                 // their bindings re-query.
                 OnPropertyChanged("ProfileCommand");
@@ -302,12 +302,12 @@ namespace Community_Editor
         }
 
         public ObservableCollection<Marker> WallDots {
-            get { return ao; }
+            get { return _wallDots; }
             set {
-                if (Equals(ao, value)) {
+                if (Equals(_wallDots, value)) {
                     return;
                 }
-                ao = value;
+                _wallDots = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -319,12 +319,12 @@ namespace Community_Editor
         }
 
         private ObservableCollection<CoreItem> TheHearts {
-            get { return ap; }
+            get { return _theHearts; }
             set {
-                if (Equals(ap, value)) {
+                if (Equals(_theHearts, value)) {
                     return;
                 }
-                ap = value;
+                _theHearts = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -336,12 +336,12 @@ namespace Community_Editor
         }
 
         public ObservableCollection<Marker> HeartDots {
-            get { return aq; }
+            get { return _heartDots; }
             set {
-                if (Equals(aq, value)) {
+                if (Equals(_heartDots, value)) {
                     return;
                 }
-                aq = value;
+                _heartDots = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -353,12 +353,12 @@ namespace Community_Editor
         }
 
         public ObservableCollection<Marker> InfestDots {
-            get { return ar; }
+            get { return _infestDots; }
             set {
-                if (Equals(ar, value)) {
+                if (Equals(_infestDots, value)) {
                     return;
                 }
-                ar = value;
+                _infestDots = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");

@@ -114,11 +114,11 @@ namespace Community_Editor
         #region Gun Mod Lists
         public ObservableCollection<SaveObject> GunModList
         {
-            get { return bb; }
+            get { return _gunModList; }
             set
             {
                 if (Equals(GunModList, value)) return;
-                bb = value;
+                _gunModList = value;
                 OnPropertyChanged("AmmoCount");
                 OnPropertyChanged("GunModList");
             }
@@ -127,12 +127,12 @@ namespace Community_Editor
         #region Actual Inventory List
         public ObservableCollection<ItemClass> InventoryList
         {
-            get { return bc; }
+            get { return _inventoryList; }
             set
             {
                 if (Equals(InventoryList, value)) return;
 
-                bc = value;
+                _inventoryList = value;
                 OnPropertyChanged("ExportSurv");
                 OnPropertyChanged("ImportSurv");
                 OnPropertyChanged("DupeItem");
@@ -152,11 +152,11 @@ namespace Community_Editor
         #region Item Class Lists
         public Dictionary<string, string> ItemClassChange
         {
-            get { return bd; }
+            get { return _itemClassChange; }
             set
             {
                 if (Equals(ItemClassChange, value)) return;
-                bd = value;
+                _itemClassChange = value;
                 OnPropertyChanged("ItemClassChange");
             }
         }
@@ -208,31 +208,31 @@ namespace Community_Editor
         #region Item Count
         public string AmountText
         {
-            get { return be; }
+            get { return _amountText; }
             set
             {
-                if (string.Equals(be, value, StringComparison.Ordinal)) return;
-                be = value;
+                if (string.Equals(_amountText, value, StringComparison.Ordinal)) return;
+                _amountText = value;
                 OnPropertyChanged("AmountText");
             }
         }
         public CoreItem ItemAmount
         {
-            get { return bf; }
+            get { return _itemAmount; }
             set
             {
-                if (Equals(bf, value)) return;
-                bf = value;
+                if (Equals(_itemAmount, value)) return;
+                _itemAmount = value;
                 OnPropertyChanged("ItemAmount");
             }
         }
         public Visibility AmountVis
         {
-            get { return bg; }
+            get { return _amountVis; }
             set
             {
-                if (bg == value) return;
-                bg = value;
+                if (_amountVis == value) return;
+                _amountVis = value;
                 OnPropertyChanged("AmountVis");
             }
         }
@@ -240,32 +240,32 @@ namespace Community_Editor
         #region Item Dura
         public SaveObject ItemDura
         {
-            get { return bh; }
+            get { return _itemDura; }
             set
             {
-                if (Equals(bh, value)) return;
-                bh = value;
+                if (Equals(_itemDura, value)) return;
+                _itemDura = value;
                 OnPropertyChanged("ItemDura");
             }
         }
         public SaveObject MaxItemDura
         {
-            get { return bi; }
+            get { return _maxItemDura; }
             set
             {
-                if (Equals(bi, value)) return;
-                bi = value;
+                if (Equals(_maxItemDura, value)) return;
+                _maxItemDura = value;
                 OnPropertyChanged("MaxItemDura");
             }
         }
 
         public Visibility DuraVis
         {
-            get { return bj; }
+            get { return _duraVis; }
             set
             {
-                if (bj == value) return;
-                bj = value;
+                if (_duraVis == value) return;
+                _duraVis = value;
                 OnPropertyChanged("DuraVis");
             }
         }
@@ -482,11 +482,11 @@ namespace Community_Editor
         #region Ammo Order / Mod Stuff
         public SaveObject ModObj
         {
-            get { return bk; }
+            get { return _modObj; }
             set
             {
-                if (Equals(bk, value)) return;
-                bk = value;
+                if (Equals(_modObj, value)) return;
+                _modObj = value;
                 OnPropertyChanged("ModChange");
                 OnPropertyChanged("DelMod");
                 OnPropertyChanged("ModObj");
@@ -522,11 +522,11 @@ namespace Community_Editor
 
         public int ModAddCount
         {
-            get { return bl; }
+            get { return _modAddCount; }
             set
             {
-                if (bl == value) return;
-                bl = value;
+                if (_modAddCount == value) return;
+                _modAddCount = value;
                 OnPropertyChanged("AddMod");
                 OnPropertyChanged("ModAddCount");
             }
@@ -534,11 +534,11 @@ namespace Community_Editor
 
         public string ModAddClass
         {
-            get { return bm; }
+            get { return _modAddClass; }
             set
             {
-                if (string.Equals(bm, value, StringComparison.Ordinal)) return;
-                bm = value;
+                if (string.Equals(_modAddClass, value, StringComparison.Ordinal)) return;
+                _modAddClass = value;
                 OnPropertyChanged("AddMod");
                 OnPropertyChanged("ModAddClass");
             }

@@ -163,11 +163,11 @@ namespace Community_Editor
         // Simple peekers
         public ReadFile[] ButtonData
         {
-            get { return cn; }
+            get { return _buttonData; }
             set
             {
                 if (Equals(ButtonData, value)) { return; }
-                cn = value;
+                _buttonData = value;
                 OnPropertyChanged(nameof(ProfileCommand));
                 OnPropertyChanged(nameof(CheckEpiAccounts));
                 OnPropertyChanged(nameof(CheckSteAccounts));
@@ -180,11 +180,11 @@ namespace Community_Editor
         }
         public ObservableCollection<CoreItem> AcntData
         {
-            get { return co; }
+            get { return _acntData; }
             set
             {
                 if (Equals(AcntData, value)) { return; }
-                co = value;
+                _acntData = value;
                 OnPropertyChanged(nameof(UnlockBounties));
                 OnPropertyChanged(nameof(UnlockOutfits));
                 OnPropertyChanged(nameof(UnlockBoons));
@@ -196,11 +196,11 @@ namespace Community_Editor
         }
         public ObservableCollection<CoreItem> CoreData
         {
-            get { return cp; }
+            get { return _coreData; }
             set
             {
                 if (Equals(CoreData, value)) { return; }
-                cp = value;
+                _coreData = value;
                 OnPropertyChanged(nameof(RadioCooldownButton));
                 OnPropertyChanged(nameof(RadioButton));
                 OnPropertyChanged(nameof(TheTime));
@@ -218,11 +218,11 @@ namespace Community_Editor
         }
         public CoreItem SelectedSection
         {
-            get { return cq; }
+            get { return _selectedSection; }
             set
             {
-                if (Equals(cq, value)) { return; }
-                cq = value;
+                if (Equals(_selectedSection, value)) { return; }
+                _selectedSection = value;
                 OnPropertyChanged(nameof(ExportSub));
                 OnPropertyChanged(nameof(ImportSub));
                 OnPropertyChanged(nameof(SelectedSection));
@@ -230,11 +230,11 @@ namespace Community_Editor
         }
         public CoreItem MapData
         {
-            get { return cr; }
+            get { return _mapData; }
             set
             {
-                if (Equals(cr, value)) { return; }
-                cr = value;
+                if (Equals(_mapData, value)) { return; }
+                _mapData = value;
                 OnPropertyChanged(nameof(MapButton));
                 OnPropertyChanged(nameof(HarvestEnable));
                 OnPropertyChanged(nameof(MapBack));
@@ -249,11 +249,11 @@ namespace Community_Editor
         }
         public CoreItem CommData
         {
-            get { return cs; }
+            get { return _commData; }
             set
             {
-                if (Equals(cs, value)) { return; }
-                cs = value;
+                if (Equals(_commData, value)) { return; }
+                _commData = value;
                 OnPropertyChanged(nameof(DaysSurv));
                 OnPropertyChanged(nameof(NDaysSurv));
                 OnPropertyChanged(nameof(Graves));
@@ -285,11 +285,11 @@ namespace Community_Editor
         public bool ZipAble => CoreData != null || SaveSel == Visibility.Visible;
         public Visibility AcntMode
         {
-            get { return ct; }
+            get { return _acntMode; }
             set
             {
-                if (ct == value) { return; }
-                ct = value;
+                if (_acntMode == value) { return; }
+                _acntMode = value;
                 OnPropertyChanged(nameof(AcntMode2));
                 OnPropertyChanged(nameof(SwitchAcnt));
                 OnPropertyChanged(nameof(AcntMode));
@@ -301,11 +301,11 @@ namespace Community_Editor
         public Visibility AcntMode2 => AcntMode != Visibility.Visible ? Visibility.Visible : Visibility.Hidden;
         public Visibility AdvMode
         {
-            get { return cu; }
+            get { return _advMode; }
             set
             {
-                if (cu == value) { return; }
-                cu = value;
+                if (_advMode == value) { return; }
+                _advMode = value;
                 OnPropertyChanged(nameof(BasicMode));
                 OnPropertyChanged(nameof(AdvMode));
             }
@@ -317,22 +317,22 @@ namespace Community_Editor
         public Visibility BasicMode => AdvMode != Visibility.Hidden ? Visibility.Hidden : PirateMode != Visibility.Hidden ? Visibility.Hidden : BrokenMode != Visibility.Hidden ? Visibility.Hidden : Visibility.Visible;
         public Visibility PirateMode
         {
-            get { return cv; }
+            get { return _pirateMode; }
             set
             {
-                if (cv == value) { return; }
-                cv = value;
+                if (_pirateMode == value) { return; }
+                _pirateMode = value;
                 OnPropertyChanged(nameof(BasicMode));
                 OnPropertyChanged(nameof(PirateMode));
             }
         }
         public Visibility BrokenMode
         {
-            get { return cw; }
+            get { return _brokenMode; }
             set
             {
-                if (cw == value) { return; }
-                cw = value;
+                if (_brokenMode == value) { return; }
+                _brokenMode = value;
                 OnPropertyChanged(nameof(BasicMode));
                 OnPropertyChanged(nameof(BrokenMode));
             }
@@ -357,11 +357,11 @@ namespace Community_Editor
         }
         public ObservableCollection<string> Subdirs
         {
-            get { return cx; }
+            get { return _subdirs; }
             set
             {
                 if (Equals(Subdirs, value)) { return; }
-                cx = value;
+                _subdirs = value;
                 OnPropertyChanged(nameof(Subdirs));
             }
         }
@@ -542,11 +542,11 @@ namespace Community_Editor
         public ICommand MenuAbout => new RelayCommand(AboutMenu);
         public string AboutText
         {
-            get { return cy; }
+            get { return _aboutText; }
             set
             {
-                if (string.Equals(cy, value, StringComparison.Ordinal)) { return; }
-                cy = value;
+                if (string.Equals(_aboutText, value, StringComparison.Ordinal)) { return; }
+                _aboutText = value;
                 OnPropertyChanged(nameof(AboutText));
             }
         }
@@ -560,11 +560,11 @@ namespace Community_Editor
         }
         public string PirateMsg
         {
-            get { return cz; }
+            get { return _pirateMsg; }
             set
             {
-                if (string.Equals(cz, value, StringComparison.Ordinal)) { return; }
-                cz = value;
+                if (string.Equals(_pirateMsg, value, StringComparison.Ordinal)) { return; }
+                _pirateMsg = value;
                 OnPropertyChanged(nameof(ProfileCommand));
                 OnPropertyChanged(nameof(CheckEpiAccounts));
                 OnPropertyChanged(nameof(CheckSteAccounts));

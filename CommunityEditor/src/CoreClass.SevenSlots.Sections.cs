@@ -263,11 +263,11 @@ namespace Community_Editor
 
         private ObservableCollection<CoreItem> TheWalls
         {
-            get => ap;
+            get => _theWalls;
             set
             {
                 if (Equals(TheWalls, value)) return;
-                ap = value;
+                _theWalls = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -279,11 +279,11 @@ namespace Community_Editor
         }
         public ObservableCollection<Marker> WallDots
         {
-            get => aq;
+            get => _wallDots;
             set
             {
                 if (Equals(WallDots, value)) return;
-                aq = value;
+                _wallDots = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -295,11 +295,11 @@ namespace Community_Editor
         }
         private ObservableCollection<CoreItem> TheHearts
         {
-            get => ar;
+            get => _theHearts;
             set
             {
                 if (Equals(TheHearts, value)) return;
-                ar = value;
+                _theHearts = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -311,11 +311,11 @@ namespace Community_Editor
         }
         public ObservableCollection<Marker> HeartDots
         {
-            get => at;
+            get => _heartDots;
             set
             {
                 if (Equals(HeartDots, value)) return;
-                at = value;
+                _heartDots = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");
@@ -327,11 +327,11 @@ namespace Community_Editor
         }
         public ObservableCollection<Marker> InfestDots
         {
-            get => au;
+            get => _infestDots;
             set
             {
                 if (Equals(InfestDots, value)) return;
-                au = value;
+                _infestDots = value;
                 OnPropertyChanged("ProfileCommand");
                 OnPropertyChanged("CheckEpiAccounts");
                 OnPropertyChanged("CheckSteAccounts");

@@ -167,15 +167,15 @@ namespace Community_Editor
 
         public CoreItem SkillObj
         {
-            get => aw;
+            get => _skillObj;
             set
             {
-                if (Equals(aw, value))
+                if (Equals(_skillObj, value))
                 {
                     return;
                 }
 
-                aw = value;
+                _skillObj = value;
                 OnPropertyChanged(nameof(SkillLevel));
                 OnPropertyChanged(nameof(SkillString));
                 // DeleteSkill hands out a new command on each read, so raising it makes bindings
@@ -492,15 +492,15 @@ namespace Community_Editor
 
         internal CollectionViewSource TraitView
         {
-            get { return ax; }
+            get { return _traitView; }
             set
             {
-                if (Equals(ax, value))
+                if (Equals(_traitView, value))
                 {
                     return;
                 }
 
-                ax = value;
+                _traitView = value;
                 OnPropertyChanged(nameof(AllTraits));
                 OnPropertyChanged();
             }
@@ -508,15 +508,15 @@ namespace Community_Editor
 
         internal CollectionViewSource SurvView
         {
-            get { return ay; }
+            get { return _survView; }
             set
             {
-                if (Equals(ay, value))
+                if (Equals(_survView, value))
                 {
                     return;
                 }
 
-                ay = value;
+                _survView = value;
                 OnPropertyChanged(nameof(SurvTraits));
                 OnPropertyChanged();
             }

@@ -131,11 +131,11 @@ namespace Community_Editor
         }
         public CoreItem EncObj
         {
-            get => ca;
+            get => _encObj;
             set
             {
-                if (Equals(ca, value)) return;
-                ca = value;
+                if (Equals(_encObj, value)) return;
+                _encObj = value;
                 OnPropertyChanged("DelSurv");
                 OnPropertyChanged("Return");
                 OnPropertyChanged("ExportSurv");
@@ -145,23 +145,23 @@ namespace Community_Editor
         }
         public CoreItem EncBonus
         {
-            get => cb;
+            get => _encBonus;
             set
             {
-                if (Equals(cb, value)) return;
-                cb = value;
+                if (Equals(_encBonus, value)) return;
+                _encBonus = value;
                 OnPropertyChanged();
             }
         }
         public int EncInd
         {
-            get => cc;
+            get => _encInd;
             set
             {
                 // Dependent properties such as SurvivorList and EnclaveName are raised so the
                 // views re-read them for the new position.
-                if (cc == value) return;
-                cc = value;
+                if (_encInd == value) return;
+                _encInd = value;
                 OnPropertyChanged("DelSurv");
                 OnPropertyChanged("SurvivorList");
                 OnPropertyChanged("Return");
@@ -178,8 +178,8 @@ namespace Community_Editor
         /// The text names the mode the user would switch to, not the current one.
         /// </summary>
         public string CurMode { get { if (Settings.Default.Mode == "Advanced") return "Switch to Basic"; else return "Switch to Advanced"; } }
-        public string CEVersion { get => cd; set { if (string.Equals(cd, value, StringComparison.Ordinal)) return; cd = value; OnPropertyChanged("ProfileCommand"); OnPropertyChanged("CheckEpiAccounts"); OnPropertyChanged("CheckSteAccounts"); OnPropertyChanged("CheckWinAccounts"); OnPropertyChanged("SwitchStore"); OnPropertyChanged("LoadSave"); OnPropertyChanged(); } }
-        public string CETitle { get => ce; set { if (string.Equals(ce, value, StringComparison.Ordinal)) return; ce = value; OnPropertyChanged(); } }
+        public string CEVersion { get => _ceVersion; set { if (string.Equals(_ceVersion, value, StringComparison.Ordinal)) return; _ceVersion = value; OnPropertyChanged("ProfileCommand"); OnPropertyChanged("CheckEpiAccounts"); OnPropertyChanged("CheckSteAccounts"); OnPropertyChanged("CheckWinAccounts"); OnPropertyChanged("SwitchStore"); OnPropertyChanged("LoadSave"); OnPropertyChanged(); } }
+        public string CETitle { get => _ceTitle; set { if (string.Equals(_ceTitle, value, StringComparison.Ordinal)) return; _ceTitle = value; OnPropertyChanged(); } }
         public void OnWindowClosing(object sender, CancelEventArgs e)
         {
             // The prompt appears only when save data is loaded, backup is unset, and IsLocked is
@@ -193,12 +193,12 @@ namespace Community_Editor
                     LocalAppEnv = "";
                 }
         }
-        public ObservableCollection<Visibility> ButtonShow { get => cf; set { if (Equals(ButtonShow, value)) return; cf = value; OnPropertyChanged("ProfileCommand"); OnPropertyChanged("CheckEpiAccounts"); OnPropertyChanged("CheckSteAccounts"); OnPropertyChanged("CheckWinAccounts"); OnPropertyChanged("SwitchStore"); OnPropertyChanged(); } }
-        public Visibility AcntSel { get => cg; set { if (cg == value) return; cg = value; OnPropertyChanged(); } }
-        public Visibility SaveSel { get => ch; set { if (ch == value) return; ch = value; OnPropertyChanged(nameof(ZipAble)); OnPropertyChanged(); } }
-        public Visibility ModSec { get => ci; set { if (ci == value) return; ci = value; OnPropertyChanged(); } }
-        public Visibility VerSel { get => cj; set { if (cj == value) return; cj = value; OnPropertyChanged(); } }
-        public Visibility MultiStore { get => ck; set { if (ck == value) return; ck = value; OnPropertyChanged(); } }
+        public ObservableCollection<Visibility> ButtonShow { get => _buttonShow; set { if (Equals(ButtonShow, value)) return; _buttonShow = value; OnPropertyChanged("ProfileCommand"); OnPropertyChanged("CheckEpiAccounts"); OnPropertyChanged("CheckSteAccounts"); OnPropertyChanged("CheckWinAccounts"); OnPropertyChanged("SwitchStore"); OnPropertyChanged(); } }
+        public Visibility AcntSel { get => _acntSel; set { if (_acntSel == value) return; _acntSel = value; OnPropertyChanged(); } }
+        public Visibility SaveSel { get => _saveSel; set { if (_saveSel == value) return; _saveSel = value; OnPropertyChanged(nameof(ZipAble)); OnPropertyChanged(); } }
+        public Visibility ModSec { get => _modSec; set { if (_modSec == value) return; _modSec = value; OnPropertyChanged(); } }
+        public Visibility VerSel { get => _verSel; set { if (_verSel == value) return; _verSel = value; OnPropertyChanged(); } }
+        public Visibility MultiStore { get => _multiStore; set { if (_multiStore == value) return; _multiStore = value; OnPropertyChanged(); } }
         private string WindowsDirectory => $"{LocalAppEnv}\\Packages\\Microsoft.Dayton_8wekyb3d8bbwe\\SystemAppData\\wgs\\";
         private string SteamDirectory => $"{LocalAppEnv}\\StateOfDecay2\\Saved\\Steam\\";
         private string EpicDirectory => $"{LocalAppEnv}\\StateOfDecay2\\Saved\\Epic\\";
@@ -208,8 +208,8 @@ namespace Community_Editor
         public bool win => Directory.Exists(WindowsDirectory);
         public bool steam => Directory.Exists(SteamDirectory);
         public bool epic => Directory.Exists(EpicDirectory);
-        public string[] Accounts { get => cl; set { if (Equals(Accounts, value)) return; cl = value; OnPropertyChanged("ProfileCommand"); OnPropertyChanged("CheckEpiAccounts"); OnPropertyChanged("CheckSteAccounts"); OnPropertyChanged("CheckWinAccounts"); OnPropertyChanged("SwitchStore"); OnPropertyChanged(); } }
-        public byte[] SaveContainer { get => cm; set { if (Equals(SaveContainer, value)) return; cm = value; OnPropertyChanged("ProfileCommand"); OnPropertyChanged("CheckWinAccounts"); OnPropertyChanged("SwitchStore"); OnPropertyChanged(); } }
+        public string[] Accounts { get => _accounts; set { if (Equals(Accounts, value)) return; _accounts = value; OnPropertyChanged("ProfileCommand"); OnPropertyChanged("CheckEpiAccounts"); OnPropertyChanged("CheckSteAccounts"); OnPropertyChanged("CheckWinAccounts"); OnPropertyChanged("SwitchStore"); OnPropertyChanged(); } }
+        public byte[] SaveContainer { get => _saveContainer; set { if (Equals(SaveContainer, value)) return; _saveContainer = value; OnPropertyChanged("ProfileCommand"); OnPropertyChanged("CheckWinAccounts"); OnPropertyChanged("SwitchStore"); OnPropertyChanged(); } }
 
         public void CheckVersions()
         {

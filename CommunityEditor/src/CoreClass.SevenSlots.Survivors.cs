@@ -269,13 +269,13 @@ namespace Community_Editor
         /// </summary>
         public ObservableCollection<EnclaveClass> EnclaveList
         {
-            get { return av; }
+            get { return _enclaveList; }
             set
             {
                 // Reassigning the same collection does nothing. A new one refreshes every property
                 // derived from the enclave data.
                 if (Equals(EnclaveList, value)) return;
-                av = value;
+                _enclaveList = value;
                 OnPropertyChanged(nameof(SurvivorList));
                 OnPropertyChanged(nameof(ExportSurv));
                 OnPropertyChanged(nameof(ImportSurv));

@@ -84,11 +84,11 @@ namespace Community_Editor
 
 		public CoreItem SkillObj
 		{
-			get { return au; }
+			get { return _skillObj; }
 			set
 			{
-				if (Equals(au, value)) return;
-				au = value;
+				if (Equals(_skillObj, value)) return;
+				_skillObj = value;
 				OnPropertyChanged("SkillLevel");
 				OnPropertyChanged("SkillString");
 				OnPropertyChanged("DeleteSkill");
@@ -368,11 +368,11 @@ namespace Community_Editor
 
 		internal CollectionViewSource TraitView
 		{
-			get => av;
+			get => _traitView;
 			set
 			{
-				if (Equals(av, value)) return;
-				av = value;
+				if (Equals(_traitView, value)) return;
+				_traitView = value;
 
 				OnPropertyChanged("AllTraits");
 				OnPropertyChanged("ProfileCommand");
@@ -388,11 +388,11 @@ namespace Community_Editor
 
 		internal CollectionViewSource SurvView
 		{
-			get => aw;
+			get => _survView;
 			set
 			{
-				if (Equals(aw, value)) return;
-				aw = value;
+				if (Equals(_survView, value)) return;
+				_survView = value;
 
 				OnPropertyChanged("SurvTraits");
 				OnPropertyChanged("ProfileCommand");

@@ -128,11 +128,11 @@ namespace Community_Editor
 
         public CoreItem EncObj
         {
-            get => bz;
+            get => _encObj;
             set
             {
-                if (Equals(bz, value)) return;
-                bz = value;
+                if (Equals(_encObj, value)) return;
+                _encObj = value;
                 // Commands are rebuilt on each get, so raising these makes the bindings fetch
                 // instances for the new enclave.
                 OnPropertyChanged(nameof(DelSurv));
@@ -145,22 +145,22 @@ namespace Community_Editor
 
         public CoreItem EncBonus
         {
-            get => ca;
+            get => _encBonus;
             set
             {
-                if (Equals(ca, value)) return;
-                ca = value;
+                if (Equals(_encBonus, value)) return;
+                _encBonus = value;
                 OnPropertyChanged(nameof(EncBonus));
             }
         }
 
         public int EncInd
         {
-            get { return cb; }
+            get { return _encInd; }
             set
             {
-                if (cb == value) return;
-                cb = value;
+                if (_encInd == value) return;
+                _encInd = value;
                 // Changing the index also changes the survivor list and name shown, so these are
                 // refreshed.
                 OnPropertyChanged(nameof(DelSurv));
@@ -186,11 +186,11 @@ namespace Community_Editor
 
         public string CEVersion
         {
-            get { return cc; }
+            get { return _ceVersion; }
             set
             {
-                if (string.Equals(cc, value, StringComparison.Ordinal)) return;
-                cc = value;
+                if (string.Equals(_ceVersion, value, StringComparison.Ordinal)) return;
+                _ceVersion = value;
                 OnPropertyChanged(nameof(ProfileCommand));
                 OnPropertyChanged(nameof(CheckEpiAccounts));
                 OnPropertyChanged(nameof(CheckSteAccounts));
@@ -202,11 +202,11 @@ namespace Community_Editor
         }
         public string CETitle
         {
-            get { return cd; }
+            get { return _ceTitle; }
             set
             {
-                if (string.Equals(cd, value, StringComparison.Ordinal)) return;
-                cd = value;
+                if (string.Equals(_ceTitle, value, StringComparison.Ordinal)) return;
+                _ceTitle = value;
                 OnPropertyChanged(nameof(CETitle));
             }
         }
@@ -224,11 +224,11 @@ namespace Community_Editor
 
         public ObservableCollection<Visibility> ButtonShow
         {
-            get { return ce; }
+            get { return _buttonShow; }
             set
             {
-                if (Equals(ce, value)) return;
-                ce = value;
+                if (Equals(_buttonShow, value)) return;
+                _buttonShow = value;
                 OnPropertyChanged(nameof(ProfileCommand));
                 OnPropertyChanged(nameof(CheckEpiAccounts));
                 OnPropertyChanged(nameof(CheckSteAccounts));
@@ -240,22 +240,22 @@ namespace Community_Editor
 
         public Visibility AcntSel
         {
-            get { return cf; }
+            get { return _acntSel; }
             set
             {
-                if (cf == value) return;
-                cf = value;
+                if (_acntSel == value) return;
+                _acntSel = value;
                 OnPropertyChanged(nameof(AcntSel));
             }
         }
 
         public Visibility SaveSel
         {
-            get { return cg; }
+            get { return _saveSel; }
             set
             {
-                if (cg == value) return;
-                cg = value;
+                if (_saveSel == value) return;
+                _saveSel = value;
                 OnPropertyChanged(nameof(ZipAble));
                 OnPropertyChanged(nameof(SaveSel));
             }
@@ -263,33 +263,33 @@ namespace Community_Editor
 
         public Visibility ModSec
         {
-            get { return ch; }
+            get { return _modSec; }
             set
             {
-                if (ch == value) return;
-                ch = value;
+                if (_modSec == value) return;
+                _modSec = value;
                 OnPropertyChanged(nameof(ModSec));
             }
         }
 
         public Visibility VerSel
         {
-            get { return ci; }
+            get { return _verSel; }
             set
             {
-                if (ci == value) return;
-                ci = value;
+                if (_verSel == value) return;
+                _verSel = value;
                 OnPropertyChanged(nameof(VerSel));
             }
         }
 
         public Visibility MultiStore
         {
-            get { return cj; }
+            get { return _multiStore; }
             set
             {
-                if (cj == value) return;
-                cj = value;
+                if (_multiStore == value) return;
+                _multiStore = value;
                 OnPropertyChanged(nameof(MultiStore));
             }
         }
@@ -312,11 +312,11 @@ namespace Community_Editor
 
         public string[] Accounts
         {
-            get { return ck; }
+            get { return _accounts; }
             set
             {
-                if (Equals(ck, value)) return;
-                ck = value;
+                if (Equals(_accounts, value)) return;
+                _accounts = value;
                 OnPropertyChanged(nameof(CheckEpiAccounts));
                 OnPropertyChanged(nameof(CheckSteAccounts));
                 OnPropertyChanged(nameof(CheckWinAccounts));
@@ -327,11 +327,11 @@ namespace Community_Editor
 
         public byte[] SaveContainer
         {
-            get { return cl; }
+            get { return _saveContainer; }
             set
             {
-                if (Equals(cl, value)) return;
-                cl = value;
+                if (Equals(_saveContainer, value)) return;
+                _saveContainer = value;
                 OnPropertyChanged(nameof(ProfileCommand));
                 OnPropertyChanged(nameof(CheckWinAccounts));
                 OnPropertyChanged(nameof(SwitchStore));
@@ -908,11 +908,11 @@ namespace Community_Editor
 
         public ReadFile[] ButtonData
         {
-            get { return cm; }
+            get { return _buttonData; }
             set
             {
-                if (Equals(cm, value)) return;
-                cm = value;
+                if (Equals(_buttonData, value)) return;
+                _buttonData = value;
                 OnPropertyChanged(nameof(ProfileCommand));
                 OnPropertyChanged(nameof(CheckEpiAccounts));
                 OnPropertyChanged(nameof(CheckSteAccounts));

@@ -495,13 +495,13 @@ namespace Community_Editor
         {
             get
             {
-                return ax;
+                return _storeInv;
             }
             set
             {
-                if (ax != value)
+                if (_storeInv != value)
                 {
-                    ax = value;
+                    _storeInv = value;
                     OnPropertyChanged("StoreInv");
                 }
             }
@@ -511,15 +511,15 @@ namespace Community_Editor
         {
             get
             {
-                return ay;
+                return _invenList;
             }
             set
             {
                 // For lists this compares references, so assigning the same list again raises no
                 // notifications.
-                if (!object.Equals(ay, value))
+                if (!object.Equals(_invenList, value))
                 {
-                    ay = value;
+                    _invenList = value;
                     OnPropertyChanged("ExportSurv");
                     OnPropertyChanged("ImportSurv");
                     OnPropertyChanged("AddMod");

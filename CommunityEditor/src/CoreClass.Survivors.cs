@@ -295,13 +295,13 @@ namespace Community_Editor
         {
             get
             {
-                return at;
+                return _enclaveList;
             }
             set
             {
-                if (!Equals(at, value))
+                if (!Equals(_enclaveList, value))
                 {
-                    at = value;
+                    _enclaveList = value;
                     OnPropertyChanged(nameof(SurvivorList));
                     OnPropertyChanged(nameof(ExportSurv));
                     OnPropertyChanged(nameof(ImportSurv));
