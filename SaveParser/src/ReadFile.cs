@@ -9,21 +9,21 @@ namespace SaveParser
 	{
 		public ObservableCollection<CoreItem> TheSubs { get; set; }
 		public ObservableCollection<SaveObject> TheStats { get; set; }
-		public byte[] subInfo;
+		public byte[] fileBytes;
 		public byte[] Bytes;
 		public bool err;
 		public ReadFile(string fileName)
 		{
-			subInfo = File.ReadAllBytes(fileName);
-			if (subInfo.Length < 613)
+			fileBytes = File.ReadAllBytes(fileName);
+			if (fileBytes.Length < 613)
 			{
 				err = true;
 				Bytes = null;
 				return;
 			}
-			int compressedLength = BitConverter.ToInt32(subInfo, 605);
-			int decodedLength = BitConverter.ToInt32(subInfo, 609);
-			if (compressedLength < 0 || compressedLength > subInfo.Length - 613 || decodedLength < 0)
+			int compressedLength = BitConverter.ToInt32(fileBytes, 605);
+			int decodedLength = BitConverter.ToInt32(fileBytes, 609);
+			if (compressedLength < 0 || compressedLength > fileBytes.Length - 613 || decodedLength < 0)
 			{
 				err = true;
 				Bytes = null;
@@ -32,7 +32,7 @@ namespace SaveParser
 			try
 			{
 				Bytes = new byte[decodedLength];
-				if (LZ4Codec.Decode(subInfo, 613, compressedLength, Bytes, 0, decodedLength) != decodedLength)
+				if (LZ4Codec.Decode(fileBytes, 613, compressedLength, Bytes, 0, decodedLength) != decodedLength)
 					throw new InvalidDataException();
 			}
 			catch
@@ -60,16 +60,16 @@ namespace SaveParser
 			thebytes.AddRange(Rebuilders.StructOutput(TheSubs[0]));
 			thebytes.AddRange(new byte[4]);
 
-			byte[] newarray = thebytes.ToArray();
-			byte[] outputArray = new byte[LZ4Codec.MaximumOutputSize(newarray.Length)];
-			int vasdf = LZ4Codec.Encode(newarray, 0, newarray.Length, outputArray, 0, outputArray.Length, LZ4Level.L00_FAST);
+			byte[] payload = thebytes.ToArray();
+			byte[] outputArray = new byte[LZ4Codec.MaximumOutputSize(payload.Length)];
+			int compressedLength = LZ4Codec.Encode(payload, 0, payload.Length, outputArray, 0, outputArray.Length, LZ4Level.L00_FAST);
 
-			byte[] fileData = new byte[vasdf + 613];
-			Buffer.BlockCopy(subInfo, 0, fileData, 0, 601);
+			byte[] fileData = new byte[compressedLength + 613];
+			Buffer.BlockCopy(fileBytes, 0, fileData, 0, 601);
 			Buffer.BlockCopy(BitConverter.GetBytes(3), 0, fileData, 601, 4);
-			Buffer.BlockCopy(BitConverter.GetBytes(vasdf), 0, fileData, 605, 4);
-			Buffer.BlockCopy(BitConverter.GetBytes(newarray.Length), 0, fileData, 609, 4);
-			Buffer.BlockCopy(outputArray, 0, fileData, 613, vasdf);
+			Buffer.BlockCopy(BitConverter.GetBytes(compressedLength), 0, fileData, 605, 4);
+			Buffer.BlockCopy(BitConverter.GetBytes(payload.Length), 0, fileData, 609, 4);
+			Buffer.BlockCopy(outputArray, 0, fileData, 613, compressedLength);
 
 			File.WriteAllBytes(fileName, fileData);
 		}
