@@ -69,10 +69,9 @@ namespace SaveParser
 	{
 		public ArrayItem(int i, BinaryReader reader, long thelength, string arrayname, string arraytype, int arraycount):base(i,arrayname)
 		{
-			int pos = (int)reader.BaseStream.Position;
 			long length;
 			int num = 0;
-			long endpoint = pos + thelength;
+			long endpoint = reader.BaseStream.Position + thelength;
 
 			PropertyType = "ArrayProperty";
 			ArrayType = arraytype;
@@ -126,18 +125,18 @@ namespace SaveParser
 										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "-5", Value4 = Convert.ToString(texttype) });
 									}
 								} else {
-									int something = reader.ReadByte();
-									if (something == 11) {
+									int historyType = reader.ReadByte();
+									if (historyType == 11) {
 										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "11", Hidden = reader.ReadBytes((int)thelength - 1), Value = "CANT READ THIS YET", Value4 = Convert.ToString(texttype) });
-									} else if (something == 255) {
+									} else if (historyType == 255) {
 										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, TheType = "-4", Value4 = Convert.ToString(texttype) });
 									} else {
-										byte[] newh = reader.ReadBytes(21);
-										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, Value3 = reader.ReadLengthPrefixedString(), Value2 = reader.ReadLengthPrefixedString(), Value = reader.ReadLengthPrefixedString(), TheType = "10", Hidden = newh, Value4 = Convert.ToString(texttype) });
-										newh = reader.ReadBytes(46);
-										TheStats.Add(new SaveObject { Index = num, PropertyName = "Gender", PropertyType = arraytype, Value = Encoding.ASCII.GetString(reader.ReadBytes(1)), TheType = "10", Hidden = newh, Value4 = Convert.ToString(something) });
-										newh = reader.ReadBytes(16);
-										TheStats.Add(new SaveObject { Index = num, PropertyName = "Fourth Name", PropertyType = arraytype, Value3 = reader.ReadLengthPrefixedString(), Value2 = reader.ReadLengthPrefixedString(), Value = reader.ReadLengthPrefixedString(), TheType = "10", Hidden = newh });
+										byte[] hidden = reader.ReadBytes(21);
+										TheStats.Add(new SaveObject { Index = num, PropertyName = arrayname, PropertyType = arraytype, Value3 = reader.ReadLengthPrefixedString(), Value2 = reader.ReadLengthPrefixedString(), Value = reader.ReadLengthPrefixedString(), TheType = "10", Hidden = hidden, Value4 = Convert.ToString(texttype) });
+										hidden = reader.ReadBytes(46);
+										TheStats.Add(new SaveObject { Index = num, PropertyName = "Gender", PropertyType = arraytype, Value = Encoding.ASCII.GetString(reader.ReadBytes(1)), TheType = "10", Hidden = hidden, Value4 = Convert.ToString(historyType) });
+										hidden = reader.ReadBytes(16);
+										TheStats.Add(new SaveObject { Index = num, PropertyName = "Fourth Name", PropertyType = arraytype, Value3 = reader.ReadLengthPrefixedString(), Value2 = reader.ReadLengthPrefixedString(), Value = reader.ReadLengthPrefixedString(), TheType = "10", Hidden = hidden });
 									}
 								}
 								break;
@@ -162,14 +161,13 @@ namespace SaveParser
 
 	public class StructItem : CoreItem
 	{
-		public StructItem(int i, BinaryReader reader, long thelength, string arrayname, string substruct = "", bool statCounter = false) : base(i, arrayname) {
-			int pos = (int)reader.BaseStream.Position;
+		public StructItem(int i, BinaryReader reader, long thelength, string arrayname, string substruct = "", bool arrayElement = false) : base(i, arrayname) {
 			long length;
 			int num = 0;
-			long endpoint = pos + thelength;
+			long endpoint = reader.BaseStream.Position + thelength;
 			PropertyType = "StructProperty";
 			SubStruct = substruct;
-			string counter = "";
+			string firstProp = "";
 			bool ender = false;
 
 			while (reader.BaseStream.Position < endpoint && reader.BaseStream.Position < reader.BaseStream.Length - 4 && !ender) {
@@ -196,17 +194,17 @@ namespace SaveParser
 						break;
 					default:
 						string newprop = reader.ReadLengthPrefixedString();
-						if (statCounter && counter == newprop) {
+						if (arrayElement && firstProp == newprop) {
 							ender = true;
 							reader.BaseStream.Position = reader.BaseStream.Position - newprop.Length - 5;
 							break;
 						}
-						if (statCounter && counter == "") {
-							counter = newprop;
+						if (arrayElement && firstProp == "") {
+							firstProp = newprop;
 						}
 						if (newprop == "None") {
 							TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = "Terminator", Value = "NONE!" });
-							if (statCounter) {
+							if (arrayElement) {
 								ender = true;
 							}
 							num++;
@@ -239,19 +237,19 @@ namespace SaveParser
 								break;
 							case "ByteProperty":
 								length = reader.ReadInt32();
-								int needsend = reader.ReadInt32();
+								int arrayIndex = reader.ReadInt32();
 								if (length > 1) {
-									string fivexs = reader.ReadLengthPrefixedString();
+									string enumName = reader.ReadLengthPrefixedString();
 									reader.ReadByte();
-									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value3 = fivexs, Value = reader.ReadLengthPrefixedString(), TheType = Convert.ToString(needsend) });
+									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value3 = enumName, Value = reader.ReadLengthPrefixedString(), TheType = Convert.ToString(arrayIndex) });
 								} else
 								if (length == 1) {
 									reader.ReadLengthPrefixedString();
 									reader.ReadByte();
 									byte newbyte = reader.ReadByte();
-									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = Convert.ToString(newbyte), TheType = Convert.ToString(needsend) });
+									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = Convert.ToString(newbyte), TheType = Convert.ToString(arrayIndex) });
 								} else {
-									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = "None", TheType = Convert.ToString(needsend), Hidden = reader.ReadBytes(11) });
+									TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = "None", TheType = Convert.ToString(arrayIndex), Hidden = reader.ReadBytes(11) });
 								}
 								break;
 							case "DoubleProperty":
@@ -262,10 +260,10 @@ namespace SaveParser
 								break;
 							case "FloatProperty":
 								length = reader.ReadInt32();
-								int unknown = reader.ReadInt32();
+								int floatArrayIndex = reader.ReadInt32();
 								reader.ReadByte();
 								float newfloat = reader.ReadSingle();
-								TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = newfloat.ToString("R"), TheType = Convert.ToString(unknown) });
+								TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, Value = newfloat.ToString("R"), TheType = Convert.ToString(floatArrayIndex) });
 								break;
 							case "IntProperty":
 								length = reader.ReadInt64();
@@ -309,10 +307,10 @@ namespace SaveParser
 								break;
 							case "StructProperty":
 								length = reader.ReadInt64();
-								string rname = reader.ReadLengthPrefixedString();
+								string structName = reader.ReadLengthPrefixedString();
 								reader.ReadChars(17);
-								TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, TheType = rname });
-								TheSubs.Add(new StructItem(num, reader, length, newprop, rname));
+								TheStats.Add(new SaveObject { Index = num, PropertyName = newprop, PropertyType = type, TheType = structName });
+								TheSubs.Add(new StructItem(num, reader, length, newprop, structName));
 								break;
 							case "TextProperty":
 								length = reader.ReadInt64();
@@ -345,7 +343,7 @@ namespace SaveParser
 			} else if (arrayname == "BuildEscrowSaves") {
 				for (int k = 0; k < count; k++) {
 					TheStats.Add(new SaveObject { Index = k, PropertyName = "BuildEscrowSaves", PropertyType = "MapProperty" });
-					TheSubs.Add(new BES(k, reader, "BuildEscrowSaves"));
+					TheSubs.Add(new BuildEscrowSave(k, reader, "BuildEscrowSaves"));
 				}
 			} else if (arrayname == "ActorSceneVariantsHeard") {
 				for (int k = 0; k < count; k++) {
@@ -418,9 +416,9 @@ namespace SaveParser
 		}
 	}
 
-	public class BES : CoreItem
+	public class BuildEscrowSave : CoreItem
 	{
-		public BES(int i, BinaryReader reader, string arrayname):base(i,arrayname)
+		public BuildEscrowSave(int i, BinaryReader reader, string arrayname):base(i,arrayname)
 		{
 			int place = 0;
 
@@ -429,14 +427,14 @@ namespace SaveParser
 				reader.ReadLengthPrefixedString();
 				reader.ReadLengthPrefixedString();
 				reader.ReadInt32();
-				int newr = reader.ReadInt32();
+				int arrayIndex = reader.ReadInt32();
 				reader.ReadByte();
-				TheStats.Add(new SaveObject { Index = place, PropertyName = arrayname, PropertyType = "Resource", Value = Convert.ToString(newr), Value2 = reader.ReadSingle().ToString("R") });
+				TheStats.Add(new SaveObject { Index = place, PropertyName = arrayname, PropertyType = "Resource", Value = Convert.ToString(arrayIndex), Value2 = reader.ReadSingle().ToString("R") });
 			}
 			reader.ReadBytes(39);
 
-			int count2 = reader.ReadInt32();
-			for (int k = 0; k < count2; k++) {
+			int itemCount = reader.ReadInt32();
+			for (int k = 0; k < itemCount; k++) {
 				TheStats.Add(new SaveObject { Index = place, PropertyName = arrayname, PropertyType = "Item", Value = reader.ReadLengthPrefixedString(), Value2 = Convert.ToString(reader.ReadInt32()) });
 				place++;
 			}
