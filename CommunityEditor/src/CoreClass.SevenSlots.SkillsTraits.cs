@@ -243,22 +243,22 @@ namespace Community_Editor
                     // removed first, then the trait for the new name is added. If either name is
                     // missing from the Skills list, First throws part way through.
                     var fixedName = SkillObj.TheStats[0].Value;
-                    UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == fixedName)[1], out var thisValue);
+                    UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == fixedName)[1], out var oldTrait);
 
-                    if (!string.IsNullOrEmpty(thisValue))
+                    if (!string.IsNullOrEmpty(oldTrait))
                     {
-                        DeleteTrait(UILists.ClassLists["Traits"].First(x => x.Value == thisValue).Key);
+                        DeleteTrait(UILists.ClassLists["Traits"].First(x => x.Value == oldTrait).Key);
                     }
 
                     SkillObj.TheStats[0].Value = value;
 
                     UILists.SkillTrait.TryGetValue(
                         UILists.ArrayLists["Skills"].First(y => y[0] == SkillObj.TheStats[0].Value)[1],
-                        out var thatValue);
+                        out var newTrait);
 
-                    if (!string.IsNullOrEmpty(thatValue))
+                    if (!string.IsNullOrEmpty(newTrait))
                     {
-                        TraitAdd(UILists.ClassLists["Traits"].First(x => x.Value == thatValue).Key);
+                        TraitAdd(UILists.ClassLists["Traits"].First(x => x.Value == newTrait).Key);
                     }
                 }
 
@@ -275,23 +275,23 @@ namespace Community_Editor
             {
                 if (SurvObj.TheSubs[6].TheSubs.Count > 0)
                 {
-                    var thisSkill = SurvObj.TheSubs[6];
+                    var skillGrant = SurvObj.TheSubs[6];
                     var fixedName = SkillObj.TheStats[0].Value;
 
-                    UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == fixedName)[1], out var thisValue);
+                    UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == fixedName)[1], out var oldTrait);
 
-                    if (!string.IsNullOrEmpty(thisValue))
+                    if (!string.IsNullOrEmpty(oldTrait))
                     {
-                        DeleteTrait(UILists.ClassLists["Traits"].First(x => x.Value == thisValue).Key);
+                        DeleteTrait(UILists.ClassLists["Traits"].First(x => x.Value == oldTrait).Key);
                     }
 
-                    var remInd = thisSkill.TheSubs.IndexOf(SkillObj);
+                    var remInd = skillGrant.TheSubs.IndexOf(SkillObj);
 
                     // TheSubs and TheStats of the skill grant are kept as parallel lists, so the
                     // same position is removed from both. The granted trait is dropped before the
                     // skill goes.
-                    thisSkill.TheSubs.RemoveAt(remInd);
-                    thisSkill.TheStats.RemoveAt(remInd);
+                    skillGrant.TheSubs.RemoveAt(remInd);
+                    skillGrant.TheStats.RemoveAt(remInd);
                 }
             }
         }
@@ -448,10 +448,10 @@ namespace Community_Editor
                 {
                     // This adds up TheSubs[7], the same trait list a survivor uses, over every
                     // entry under this path. It is 0 when no community data is loaded.
-                    var traitref = CommData.TheSubs[3].TheSubs[1].TheSubs;
-                    for (var i = 0; i < traitref.Count; i++)
+                    var survivors = CommData.TheSubs[3].TheSubs[1].TheSubs;
+                    for (var i = 0; i < survivors.Count; i++)
                     {
-                        traitCount += traitref[i].TheSubs[7].TheSubs.Count;
+                        traitCount += survivors[i].TheSubs[7].TheSubs.Count;
                     }
                 }
 
@@ -578,14 +578,14 @@ namespace Community_Editor
 
         private void ImportTrait()
         {
-            var theFile = new OpenFileDialog { InitialDirectory = Directory.GetCurrentDirectory() }; // set file properties
-            theFile.ShowDialog(); // shows this on the form
+            var ofd = new OpenFileDialog { InitialDirectory = Directory.GetCurrentDirectory() }; // set file properties
+            ofd.ShowDialog(); // shows this on the form
 
-            if (theFile.FileName != "")
+            if (ofd.FileName != "")
             {
-                var theTraits = File.ReadAllLines(theFile.FileName);
+                var theTraits = File.ReadAllLines(ofd.FileName);
 
-                if (theFile.FileName != "" && SurvObj != null && theTraits.Length != 0)
+                if (ofd.FileName != "" && SurvObj != null && theTraits.Length != 0)
                 {
                     var curInd = -1;
                     for (var i = 0; i < theTraits.Length; i++)
@@ -711,14 +711,14 @@ namespace Community_Editor
         // Choose to remove any trait present.
         private void DeleteTrait(string traitName)
         {
-            var tInd = SurvObj.TheSubs[7].TheSubs.FirstOrDefault(x => x.TheStats[0].Value == traitName);
+            var trait = SurvObj.TheSubs[7].TheSubs.FirstOrDefault(x => x.TheStats[0].Value == traitName);
 
-            if (tInd != null)
+            if (trait != null)
             {
                 // The stat is matched to the item by their shared Index. It has to be looked up
                 // before the item is removed. A name that is not present changes nothing.
-                SurvObj.TheSubs[7].TheStats.Remove(SurvObj.TheSubs[7].TheStats.FirstOrDefault(y => y.Index == tInd.Index));
-                SurvObj.TheSubs[7].TheSubs.Remove(tInd);
+                SurvObj.TheSubs[7].TheStats.Remove(SurvObj.TheSubs[7].TheStats.FirstOrDefault(y => y.Index == trait.Index));
+                SurvObj.TheSubs[7].TheSubs.Remove(trait);
 
                 OnPropertyChanged(nameof(TraitCount));
             }

@@ -336,10 +336,10 @@ namespace Community_Editor
                 else
                 {
                     // No need to decode, model index is enough
-                    int OtherIndex = SurvivorSaves.TheSubs.IndexOf(SurvObj);
+                    int SurvIndex = SurvivorSaves.TheSubs.IndexOf(SurvObj);
                     // Sub and stat sit at the same position, so one index removes both.
-                    SurvivorSaves.TheSubs.RemoveAt(OtherIndex);
-                    SurvivorSaves.TheStats.RemoveAt(OtherIndex);
+                    SurvivorSaves.TheSubs.RemoveAt(SurvIndex);
+                    SurvivorSaves.TheStats.RemoveAt(SurvIndex);
                 }
 
                 OnPropertyChanged(nameof(SurvivorList));
@@ -353,14 +353,14 @@ namespace Community_Editor
         {
             get
             {
-                CoreItem TheObj = EnclaveList[EncInd].Item;
+                CoreItem Enclave = EnclaveList[EncInd].Item;
                 // A new collection is built on every read, so raising SurvivorList is what
                 // refreshes the shown list after a change.
                 ObservableCollection<CoreItem> SurvList = new ObservableCollection<CoreItem>();
 
-                CoreItem SurvObjs = TheObj.TheSubs.FirstOrDefault(x => x.PropertyName == "SurvivorSaves");
-                CoreItem DeadObjs = TheObj.TheSubs.FirstOrDefault(x => x.PropertyName == "DeadSurvivors");
-                CoreItem DepObjs = TheObj.TheSubs.FirstOrDefault(x => x.PropertyName == "DepartedSurvivors");
+                CoreItem SurvObjs = Enclave.TheSubs.FirstOrDefault(x => x.PropertyName == "SurvivorSaves");
+                CoreItem DeadObjs = Enclave.TheSubs.FirstOrDefault(x => x.PropertyName == "DeadSurvivors");
+                CoreItem DepObjs = Enclave.TheSubs.FirstOrDefault(x => x.PropertyName == "DepartedSurvivors");
 
                 if (SurvObjs != null)
                 {

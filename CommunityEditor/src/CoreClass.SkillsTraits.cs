@@ -61,9 +61,9 @@ namespace Community_Editor
 				// Only the first three characters, lowercased, pick the clip, so a name shorter
 				// than three characters throws. For example, "Abcxyz" plays
 				// "Resources\Audio\abc.mp3", resolved relative to the application.
-				string getsounds = "Resources\\Audio\\" + file.Substring(0, 3).ToLower() + ".mp3";
+				string soundPath = "Resources\\Audio\\" + file.Substring(0, 3).ToLower() + ".mp3";
 				MediaPlayer newSounds = new MediaPlayer();
-				newSounds.Open(new Uri(getsounds, UriKind.Relative));
+				newSounds.Open(new Uri(soundPath, UriKind.Relative));
 				newSounds.Play();
 			}
 		}
@@ -126,19 +126,19 @@ namespace Community_Editor
 				// Order matters: the trait linked to the old skill is removed before the rename,
 				// and the new skill's trait is added after it. A skill name missing from the
 				// "Skills" list makes First throw before anything changes.
-				string thisValue;
+				string oldTrait;
 				string FixedName = SkillObj.TheStats[0].Value;
 
-				UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == FixedName)[1], out thisValue);
-				if (!string.IsNullOrEmpty(thisValue))
-					DeleteTrait(UILists.ClassLists["Traits"].First(x => x.Value == thisValue).Key);
+				UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == FixedName)[1], out oldTrait);
+				if (!string.IsNullOrEmpty(oldTrait))
+					DeleteTrait(UILists.ClassLists["Traits"].First(x => x.Value == oldTrait).Key);
 
 				SkillObj.TheStats[0].Value = value;
 
-				string thatValue;
-				UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == SkillObj.TheStats[0].Value)[1], out thatValue);
-				if (!string.IsNullOrEmpty(thatValue))
-					TraitAdd(UILists.ClassLists["Traits"].First(x => x.Value == thatValue).Key);
+				string newTrait;
+				UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == SkillObj.TheStats[0].Value)[1], out newTrait);
+				if (!string.IsNullOrEmpty(newTrait))
+					TraitAdd(UILists.ClassLists["Traits"].First(x => x.Value == newTrait).Key);
 
 				OnPropertyChanged("SkillList");
 				OnPropertyChanged("SkillString");
@@ -153,18 +153,18 @@ namespace Community_Editor
 			{
 				if (SurvObj.TheSubs[5].TheSubs.Count > 0)
 				{
-					string thisValue;
+					string oldTrait;
 					string FixedName = SkillObj.TheStats[0].Value;
 
-					UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == FixedName)[1], out thisValue);
-					if (!string.IsNullOrEmpty(thisValue))
-						DeleteTrait(UILists.ClassLists["Traits"].First(x => x.Value == thisValue).Key);
+					UILists.SkillTrait.TryGetValue(UILists.ArrayLists["Skills"].First(y => y[0] == FixedName)[1], out oldTrait);
+					if (!string.IsNullOrEmpty(oldTrait))
+						DeleteTrait(UILists.ClassLists["Traits"].First(x => x.Value == oldTrait).Key);
 
 					// TheSubs and TheStats are kept parallel by position, so the same index is
 					// removed from both.
-					var iii = SurvObj.TheSubs[5].TheSubs.IndexOf(SkillObj);
-					SurvObj.TheSubs[5].TheSubs.RemoveAt(iii);
-					SurvObj.TheSubs[5].TheStats.RemoveAt(iii);
+					var skillIndex = SurvObj.TheSubs[5].TheSubs.IndexOf(SkillObj);
+					SurvObj.TheSubs[5].TheSubs.RemoveAt(skillIndex);
+					SurvObj.TheSubs[5].TheStats.RemoveAt(skillIndex);
 				}
 			}
 		}
@@ -328,10 +328,10 @@ namespace Community_Editor
 				var traitcnt = 0;
 				// Sums the traits of every entry in this list. For example, entries holding 2, 0
 				// and 5 traits give 7.
-				var unlockedTraits = CommData.TheSubs[1].TheSubs[1].TheSubs;
-				for (int i = 0; i < unlockedTraits.Count; i++)
+				var survivors = CommData.TheSubs[1].TheSubs[1].TheSubs;
+				for (int i = 0; i < survivors.Count; i++)
 				{
-					traitcnt += unlockedTraits[i].TheSubs[6].TheSubs.Count;
+					traitcnt += survivors[i].TheSubs[6].TheSubs.Count;
 				}
 				return traitcnt;
 			}
@@ -354,10 +354,10 @@ namespace Community_Editor
 				return;
 			}
 
-			string thisValue;
-			if (UILists.ClassLists["Traits"].TryGetValue(item.TheStats[0].Value, out thisValue))
+			string text;
+			if (UILists.ClassLists["Traits"].TryGetValue(item.TheStats[0].Value, out text))
 			{
-				e.Accepted = thisValue.ToLower().Contains(Filter.ToLower());
+				e.Accepted = text.ToLower().Contains(Filter.ToLower());
 				return;
 			}
 
@@ -455,7 +455,7 @@ namespace Community_Editor
 					SurvObj != null &&
 					theTraits.Length != 0)
 				{
-					var iii = -1;
+					var curInd = -1;
 					for (int i = 0; i < theTraits.Length; i++)
 					{
 						if (SurvObj.TheSubs[6].TheSubs.FirstOrDefault(y => y.TheStats[0].Value == theTraits[i]) == null)
@@ -464,10 +464,10 @@ namespace Community_Editor
 							// if there are none), and later ones count up from there. For example,
 							// existing indices 0, 1 and 4 give 5, 6, and so on. Using the maximum
 							// instead of the count keeps gaps left by deletions from colliding.
-							iii = iii == -1 ? (SurvObj.TheSubs[6].TheSubs.Count > 0 ? SurvObj.TheSubs[6].TheSubs.Max(y => y.Index) + 1 : 0) : iii + 1;
+							curInd = curInd == -1 ? (SurvObj.TheSubs[6].TheSubs.Count > 0 ? SurvObj.TheSubs[6].TheSubs.Max(y => y.Index) + 1 : 0) : curInd + 1;
 							SurvObj.TheSubs[6].TheStats.Add(new SaveObject
 							{
-								Index = iii,
+								Index = curInd,
 								PropertyName = "Traits",
 								PropertyType = "StructProperty",
 								TheType = "SurvivorTraitSave"
@@ -475,7 +475,7 @@ namespace Community_Editor
 							// A line naming no trait in TraitList makes First throw, after the
 							// earlier lines were already added.
 							SurvObj.TheSubs[6].TheSubs.Add(new CoreItem(TraitList.First(y => y.TheStats[0].Value == theTraits[i])));
-							SurvObj.TheSubs[6].TheSubs.Last().Index = iii;
+							SurvObj.TheSubs[6].TheSubs.Last().Index = curInd;
 						}
 					}
 				}
@@ -560,13 +560,13 @@ namespace Community_Editor
 
 		private void DeleteTrait(string traitName)
 		{
-			var tInd = SurvObj.TheSubs[6].TheSubs.FirstOrDefault(x => x.TheStats[0].Value == traitName);
-			if (tInd != null)
+			var trait = SurvObj.TheSubs[6].TheSubs.FirstOrDefault(x => x.TheStats[0].Value == traitName);
+			if (trait != null)
 			{
 				// The header is found by its Index, not by position. If no header matches, Remove
 				// receives null and removes nothing.
-				SurvObj.TheSubs[6].TheStats.Remove(SurvObj.TheSubs[6].TheStats.FirstOrDefault(y => y.Index == tInd.Index));
-				SurvObj.TheSubs[6].TheSubs.Remove(tInd);
+				SurvObj.TheSubs[6].TheStats.Remove(SurvObj.TheSubs[6].TheStats.FirstOrDefault(y => y.Index == trait.Index));
+				SurvObj.TheSubs[6].TheSubs.Remove(trait);
 				OnPropertyChanged("TraitCount");
 			}
 		}

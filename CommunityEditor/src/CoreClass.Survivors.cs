@@ -86,10 +86,10 @@ namespace Community_Editor
             // its stats are replaced, not its subs.
             CoreItem item = AcntData[0].TheSubs[AcntData[0].TheSubs.Count - 1];
             item.TheSubs[0].TheStats.Clear();
-            // Hat entries take indexes 0 to head - 1 and body entries continue from head, so the
+            // Hat entries take indexes 0 to hatCount - 1 and body entries continue from hatCount, so the
             // set has no gaps. For example, 5 hats and 3 bodies give 0–4 and 5–7.
-            int head = UILists.HatListings.Count();
-            for (int i = 0; i < head; i++)
+            int hatCount = UILists.HatListings.Count();
+            for (int i = 0; i < hatCount; i++)
             {
                 item.TheSubs[0].TheStats.Add(
                     new SaveObject { Index = i, PropertyName = "UnlockedOutfitItemIDs", PropertyType = "SetProperty", Value = UILists.HatListings[i] });
@@ -97,7 +97,7 @@ namespace Community_Editor
             for (int i = 0; i < UILists.BodyListings.Count(); i++)
             {
                 item.TheSubs[0].TheStats.Add(
-                    new SaveObject { Index = head + i, PropertyName = "UnlockedOutfitItemIDs", PropertyType = "SetProperty", Value = UILists.BodyListings[i] });
+                    new SaveObject { Index = hatCount + i, PropertyName = "UnlockedOutfitItemIDs", PropertyType = "SetProperty", Value = UILists.BodyListings[i] });
             }
             System.Windows.MessageBox.Show("All Outfits Unlocked!");
         }
@@ -143,11 +143,11 @@ namespace Community_Editor
             // This builds twelve boons, one per difficulty and leader type, with all four types
             // for each difficulty before the next difficulty. Sheriff on Nightmare gets Index 3 +
             // 2 * 4 = 11.
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < levels.Length; j++)
             {
-                for (int k = 0; k < 4; k++)
+                for (int k = 0; k < Types.Length; k++)
                 {
-                    temp = new CoreItem { Index = k + (j * 4), PropertyName = "LegacyBoonSave", SubStruct = "LegacyBoonSave" };
+                    temp = new CoreItem { Index = k + (j * Types.Length), PropertyName = "LegacyBoonSave", SubStruct = "LegacyBoonSave" };
                     temp.TheStats.Add(
                         new SaveObject { Index = 0, PropertyName = "LeaderTypeName", PropertyType = "NameProperty", Value = Types[k] });
                     temp.TheStats.Add(
@@ -159,7 +159,7 @@ namespace Community_Editor
                     Terminate(temp.TheStats);
                     AcntData[0].TheSubs[i].TheSubs[0].TheSubs.Add(temp);
                     AcntData[0].TheSubs[i].TheSubs[0].TheStats.Add(
-                        new SaveObject { Index = k + (j * 4), PropertyName = "LegacyBoons", PropertyType = "StructProperty", TheType = "LegacyBoonSave" });
+                        new SaveObject { Index = k + (j * Types.Length), PropertyName = "LegacyBoons", PropertyType = "StructProperty", TheType = "LegacyBoonSave" });
                 }
             }
             System.Windows.MessageBox.Show("Legacy Boons Unlocked!");
@@ -330,7 +330,7 @@ namespace Community_Editor
         {
             if (SurvObj != null && System.Windows.MessageBox.Show("Are you sure you want to delete this survivor?", "Delete this survivor?", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning) == System.Windows.MessageBoxResult.Yes)
             {
-                CoreItem TempService = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == "SurvivorSaves");
+                CoreItem SurvivorSaves = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == "SurvivorSaves");
                 // Stat 9 flags dead and stat 10 flags departed. When both are set, the survivor is
                 // looked for among the dead.
                 if (SurvObj.TheStats[9].Value == "1" || SurvObj.TheStats[10].Value == "1") //Dead or Left
@@ -340,35 +340,34 @@ namespace Community_Editor
                     {
                         type = "DeadSurvivors";
                     }
-                    CoreItem DeadSurv = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == type);
-                    for (int i = 0; i < DeadSurv.TheSubs.Count; i++)
+                    CoreItem OtherSurvSaves = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == type);
+                    for (int i = 0; i < OtherSurvSaves.TheSubs.Count; i++)
                     {
                         // Dead and departed entries wrap the survivor as their first sub, so the
                         // match is made one level down.
-                        if (DeadSurv.TheSubs[i].TheSubs[0].Equals(SurvObj))
+                        if (OtherSurvSaves.TheSubs[i].TheSubs[0].Equals(SurvObj))
                         {
-                            DeadSurv.TheSubs.RemoveAt(i);
+                            OtherSurvSaves.TheSubs.RemoveAt(i);
                             // TheSubs and TheStats of a survivor container are parallel, so the
                             // same position is removed from both. Dropping only one would put
                             // every later pair out of step.
-                            DeadSurv.TheStats.RemoveAt(i);
+                            OtherSurvSaves.TheStats.RemoveAt(i);
                             break;
                         }
                     }
                     // An emptied dead or departed container is removed along with its field stat
                     // only when EncInd is 0. Otherwise it stays, empty.
-                    if (DeadSurv.TheSubs.Count == 0 && EncInd == 0)
+                    if (OtherSurvSaves.TheSubs.Count == 0 && EncInd == 0)
                     {
-                        EncObj.TheSubs.Remove(DeadSurv);
-                        SaveObject TSOb2 = EncObj.TheStats.FirstOrDefault(x => x.PropertyName == type);
-                        EncObj.TheStats.Remove(TSOb2);
+                        EncObj.TheSubs.Remove(OtherSurvSaves);
+                        EncObj.TheStats.Remove(EncObj.TheStats.FirstOrDefault(x => x.PropertyName == type));
                     }
                 }
                 else
                 {
                     // A living survivor is deleted only while at least one other remains in
                     // SurvivorSaves.
-                    if (TempService.TheSubs.Count < 2)
+                    if (SurvivorSaves.TheSubs.Count < 2)
                     {
                         System.Windows.MessageBox.Show("You Cannot delete your last survivor!");
                     }
@@ -376,9 +375,9 @@ namespace Community_Editor
                     {
                         // Removing by the survivor's position assumes its field stat sits at the
                         // same position in TheStats.
-                        int TempInt = TempService.TheSubs.IndexOf(SurvObj);
-                        TempService.TheSubs.RemoveAt(TempInt);
-                        TempService.TheStats.RemoveAt(TempInt);
+                        int SurvIndex = SurvivorSaves.TheSubs.IndexOf(SurvObj);
+                        SurvivorSaves.TheSubs.RemoveAt(SurvIndex);
+                        SurvivorSaves.TheStats.RemoveAt(SurvIndex);
                     }
                 }
                 OnPropertyChanged("SurvivorList");
@@ -393,14 +392,14 @@ namespace Community_Editor
                 // survivor item. A new collection is built on every read.
                 CoreItem Enclave = EnclaveList[EncInd].Item;
                 ObservableCollection<CoreItem> TempList = new ObservableCollection<CoreItem>();
-                CoreItem ServSavers = Enclave.TheSubs.FirstOrDefault(x => x.PropertyName == "SurvivorSaves");
+                CoreItem SurvSavers = Enclave.TheSubs.FirstOrDefault(x => x.PropertyName == "SurvivorSaves");
                 CoreItem DeadSavers = Enclave.TheSubs.FirstOrDefault(x => x.PropertyName == "DeadSurvivors");
                 CoreItem AwaySavers = Enclave.TheSubs.FirstOrDefault(x => x.PropertyName == "DepartedSurvivors");
-                if (ServSavers != null)
+                if (SurvSavers != null)
                 {
-                    for (int i = 0; i < ServSavers.TheSubs.Count; i++)
+                    for (int i = 0; i < SurvSavers.TheSubs.Count; i++)
                     {
-                        TempList.Add(ServSavers.TheSubs[i]);
+                        TempList.Add(SurvSavers.TheSubs[i]);
                     }
                 }
                 if (DeadSavers != null)
@@ -501,24 +500,24 @@ namespace Community_Editor
         {
             if (SurvObj != null)
             {
-                CoreItem TempService = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == "SurvivorSaves");
+                CoreItem SurvivorSaves = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == "SurvivorSaves");
                 string type = "DepartedSurvivors";
                 if (SurvObj.TheStats[9].Value == "1")
                 {
                     type = "DeadSurvivors";
                 }
-                CoreItem DeadSurv = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == type);
+                CoreItem OtherSurvSaves = EncObj.TheSubs.FirstOrDefault(x => x.PropertyName == type);
                 // Nothing is changed when that list is missing.
-                if (DeadSurv == null) return;
-                for (int i = 0; i < DeadSurv.TheSubs.Count; i++)
+                if (OtherSurvSaves == null) return;
+                for (int i = 0; i < OtherSurvSaves.TheSubs.Count; i++)
                 {
-                    if (DeadSurv.TheSubs[i].TheSubs[0].Equals(SurvObj))
+                    if (OtherSurvSaves.TheSubs[i].TheSubs[0].Equals(SurvObj))
                     {
                         // The new index is one past the highest index in use, not the count, so
                         // gaps are kept: indexes 0, 1 and 4 give 5. Max throws when SurvivorSaves
                         // has no stats, so at least one living entry is expected.
-                        int num = TempService.TheStats.Max(y => y.Index) + 1;
-                        TempService.TheSubs.Add(SurvObj);
+                        int num = SurvivorSaves.TheStats.Max(y => y.Index) + 1;
+                        SurvivorSaves.TheSubs.Add(SurvObj);
                         SurvObj.Index = num;
                         SurvObj.PropertyName = "SurvivorSave";
                         // Only a survivor returning from the dead has Cardio, Wits, Fighting and
@@ -558,20 +557,19 @@ namespace Community_Editor
                         // The element stat carries the array name SurvivorSaves while the item
                         // carries SurvivorSave, matching how array elements are named throughout
                         // this file.
-                        TempService.TheStats.Add(
+                        SurvivorSaves.TheStats.Add(
                             new SaveObject { Index = num, PropertyName = "SurvivorSaves", PropertyType = "StructProperty", TheType = "SurvivorSave" });
-                        DeadSurv.TheSubs.RemoveAt(i);
-                        DeadSurv.TheStats.RemoveAt(i);
+                        OtherSurvSaves.TheSubs.RemoveAt(i);
+                        OtherSurvSaves.TheStats.RemoveAt(i);
                         break;
                     }
                 }
                 // As in deletion, the emptied container and its field stat are removed only when
                 // EncInd is 0.
-                if (DeadSurv.TheSubs.Count == 0 && EncInd == 0)
+                if (OtherSurvSaves.TheSubs.Count == 0 && EncInd == 0)
                 {
-                    EncObj.TheSubs.Remove(DeadSurv);
-                    SaveObject TSOb2 = EncObj.TheStats.FirstOrDefault(x => x.PropertyName == type);
-                    EncObj.TheStats.Remove(TSOb2);
+                    EncObj.TheSubs.Remove(OtherSurvSaves);
+                    EncObj.TheStats.Remove(EncObj.TheStats.FirstOrDefault(x => x.PropertyName == type));
                 }
                 OnPropertyChanged(nameof(SurvivorList));
                 OnPropertyChanged(nameof(TraitCount));
