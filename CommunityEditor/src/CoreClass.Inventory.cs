@@ -205,8 +205,8 @@ namespace Community_Editor
             // TheStats[6], so this relies on ClassIndex being the seventh stat.
             int AmmoIndex = AmmoOrder.IndexOf(Convert.ToInt32(theGun.TheSubs[0].TheStats[0].Value));
             CoreItem theAmmo = InvenList[InventChoice].TheSubs[TypeIndex.Count].TheSubs[AmmoIndex];
-            string ammoType = ItemClassList["RangedWeapon"][Convert.ToInt32(theGun.TheStats[6].Value)].Value;
-            theAmmo.TheStats[1].Value = ClassIndex(UILists.GunAmmo[ammoType]);
+            string gunClass = ItemClassList["RangedWeapon"][Convert.ToInt32(theGun.TheStats[6].Value)].Value;
+            theAmmo.TheStats[1].Value = ClassIndex(UILists.GunAmmo[gunClass]);
         }
 
         /// <summary>
@@ -364,11 +364,11 @@ namespace Community_Editor
             {
                 // The duplicate is built with CoreItem's copy constructor and then added and
                 // linked like a newly created item.
-                CoreItem pasty = new CoreItem(Duping);
+                CoreItem theCopy = new CoreItem(Duping);
                 // The type and class index come from SelectedInvItem, not from Duping, so both
                 // must refer to the same item. A null selection throws here.
                 string itemType = SelectedInvItem.Item.PropertyName.Remove(SelectedInvItem.Item.PropertyName.Length - 13);
-                AddItem(itemType, pasty, SelectedInvItem.Item.TheStats.First(x => x.PropertyName == "ClassIndex").Value);
+                AddItem(itemType, theCopy, SelectedInvItem.Item.TheStats.First(x => x.PropertyName == "ClassIndex").Value);
                 AddToBase();
             }
         }
@@ -385,7 +385,7 @@ namespace Community_Editor
             CheckExists(itemType);
             string classIndex = ClassIndex(newClass);
             ItemTemplate newItem = new ItemTemplate(itemType, classIndex, count, dura);
-            AddItem(itemType, (CoreItem)newItem, classIndex);
+            AddItem(itemType, newItem, classIndex);
         }
 
         /// <summary>
@@ -411,12 +411,12 @@ namespace Community_Editor
                     // A new Index is one past the highest in use, not the count, so gaps never
                     // cause a clash. For example, indices 0, 1 and 4 give 5, and an empty list
                     // gives 0.
-                    int indo = theInv.TheSubs.Count > 0 ? theInv.TheSubs.Max(x => x.Index) + 1 : 0;
+                    int nextIndex = theInv.TheSubs.Count > 0 ? theInv.TheSubs.Max(x => x.Index) + 1 : 0;
                     theInv.TheSubs.Add(theItem); // Add to the item list
-                    theInv.TheSubs.Last().Index = indo;
+                    theInv.TheSubs.Last().Index = nextIndex;
                     theInv.TheStats.Add(new SaveObject()
                     {
-                        Index = indo,
+                        Index = nextIndex,
                         PropertyName = theType + "ItemInstances",
                         PropertyType = "StructProperty",
                         TheType = theType + "ItemInstanceSave"
@@ -436,10 +436,10 @@ namespace Community_Editor
             // An ItemOrder entry is appended on every call, whether or not the item reached a list
             // above. AddToBase and the gun link in InsertInventory rely on Count - 1 being the
             // entry just added.
-            int inde = ItemOrder.TheStats.Count > 0 ? ItemOrder.TheStats.Max(x => x.Index) + 1 : 0;
+            int nextOrderIndex = ItemOrder.TheStats.Count > 0 ? ItemOrder.TheStats.Max(x => x.Index) + 1 : 0;
             ItemOrder.TheStats.Add(new SaveObject()
             {
-                Index = inde,
+                Index = nextOrderIndex,
                 PropertyName = "ItemOrder",
                 PropertyType = "ByteProperty",
                 Value = "EItemTypeIndex::" + theType // Item type to add to the ItemOrders that are stored in the real save
@@ -460,7 +460,7 @@ namespace Community_Editor
                 // not in that list ranks -1. The new array goes in before the first existing one
                 // of higher rank, so the order of arrays in the save follows InsertInstances.
                 int n = Array.IndexOf(UILists.InsertInstances, newType + "ItemInstances"); // Check if the ItemInstances need to be inserted in the save
-                CoreItem copy = InvenList[InventChoice];
+                CoreItem inventory = InvenList[InventChoice];
                 for (int i = 0; i < InventoryList.Count; i++)
                 {
                     int v = Array.IndexOf(UILists.InsertInstances, InventoryList[i].Item.PropertyName);
@@ -470,16 +470,16 @@ namespace Community_Editor
                         // TheSubs and TheStats, hence the offset. The sub is inserted before the
                         // stat, so both take the same Index: the stat list's max plus one at that
                         // moment.
-                        copy.TheSubs.Insert(ItemClassList.Count + i, new CoreItem()
+                        inventory.TheSubs.Insert(ItemClassList.Count + i, new CoreItem()
                         { // Add the CoreItem representation of Item Instances
-                            Index = copy.TheStats.Max(y => y.Index) + 1,
+                            Index = inventory.TheStats.Max(y => y.Index) + 1,
                             PropertyName = newType + "ItemInstances",
                             SubStruct = newType + "ItemInstanceSave",
                             ArrayType = "StructProperty"
                         });
-                        copy.TheStats.Insert(ItemClassList.Count + i, new SaveObject()
+                        inventory.TheStats.Insert(ItemClassList.Count + i, new SaveObject()
                         { // Add the Save Parser representation of Item Instances
-                            Index = copy.TheStats.Max(y => y.Index) + 1,
+                            Index = inventory.TheStats.Max(y => y.Index) + 1,
                             PropertyName = newType + "ItemInstances",
                             PropertyType = "ArrayProperty",
                             TheType = "StructProperty"
@@ -490,16 +490,16 @@ namespace Community_Editor
                     {
                         if (v < n)
                             i++;
-                        copy.TheSubs.Insert(ItemClassList.Count + i, new CoreItem()
+                        inventory.TheSubs.Insert(ItemClassList.Count + i, new CoreItem()
                         { // Add the CoreItem representation of Item Instances
-                            Index = copy.TheStats.Max(y => y.Index) + 1,
+                            Index = inventory.TheStats.Max(y => y.Index) + 1,
                             PropertyName = newType + "ItemInstances",
                             SubStruct = newType + "ItemInstanceSave",
                             ArrayType = "StructProperty"
                         });
-                        copy.TheStats.Insert(ItemClassList.Count + i, new SaveObject()
+                        inventory.TheStats.Insert(ItemClassList.Count + i, new SaveObject()
                         { // Add the Save Parser representation of Item Instances
-                            Index = copy.TheStats.Max(y => y.Index) + 1,
+                            Index = inventory.TheStats.Max(y => y.Index) + 1,
                             PropertyName = newType + "ItemInstances",
                             PropertyType = "ArrayProperty",
                             TheType = "StructProperty"
@@ -513,31 +513,31 @@ namespace Community_Editor
             if (theIndex == null) // Class attributes and array should be seperate. But the Items need to be rewritten always.
             {
                 int n = Array.IndexOf(UILists.InsertClasses, newType + "ItemClasses"); // Check if the ItemClasses need to be inserted in the save
-                CoreItem copy = InvenList[InventChoice];
+                CoreItem inventory = InvenList[InventChoice];
                 for (int i = 0; i < ItemClassList.Count; i++)
                 {
                     // Only the first ItemClassList.Count subs are compared, because those are the
                     // class arrays. Ranks come from UILists.InsertClasses.
-                    int v = Array.IndexOf(UILists.InsertClasses, copy.TheSubs[i].PropertyName);
+                    int v = Array.IndexOf(UILists.InsertClasses, inventory.TheSubs[i].PropertyName);
                     if (v > n)
                     {
-                        copy.TheSubs.Insert(i, new CoreItem() { Index = copy.TheStats.Max(y => y.Index) + 1, PropertyName = newType + "ItemClasses", ArrayType = "AssetObjectProperty" }); // Add the CoreItem representation of Item Classes
-                        copy.TheStats.Insert(i, new SaveObject() { Index = copy.TheStats.Max(y => y.Index) + 1, PropertyName = newType + "ItemClasses", PropertyType = "ArrayProperty", TheType = "AssetObjectProperty" }); // Add the Save Parser representation of Item Classes
+                        inventory.TheSubs.Insert(i, new CoreItem() { Index = inventory.TheStats.Max(y => y.Index) + 1, PropertyName = newType + "ItemClasses", ArrayType = "AssetObjectProperty" }); // Add the CoreItem representation of Item Classes
+                        inventory.TheStats.Insert(i, new SaveObject() { Index = inventory.TheStats.Max(y => y.Index) + 1, PropertyName = newType + "ItemClasses", PropertyType = "ArrayProperty", TheType = "AssetObjectProperty" }); // Add the Save Parser representation of Item Classes
                         break;
                     }
                     else if (i == ItemClassList.Count - 1)
                     {
                         if (v < n)
                             i++;
-                        copy.TheSubs.Insert(i, new CoreItem()
+                        inventory.TheSubs.Insert(i, new CoreItem()
                         {
-                            Index = copy.TheStats.Max(y => y.Index) + 1,
+                            Index = inventory.TheStats.Max(y => y.Index) + 1,
                             PropertyName = newType + "ItemClasses",
                             ArrayType = "AssetObjectProperty"
                         }); // Consequently Add the CoreItem representation of Item Classes
-                        copy.TheStats.Insert(i, new SaveObject()
+                        inventory.TheStats.Insert(i, new SaveObject()
                         {
-                            Index = copy.TheStats.Max(y => y.Index) + 1,
+                            Index = inventory.TheStats.Max(y => y.Index) + 1,
                             PropertyName = newType + "ItemClasses",
                             PropertyType = "ArrayProperty",
                             TheType = "AssetObjectProperty"
@@ -764,11 +764,11 @@ namespace Community_Editor
             {
                 if (GunModList != null)
                 {
-                    string[] tempBo;
+                    string[] ammoEntry;
                     // The base capacity comes from the gun's short name. An empty value counts as
                     // 0.
-                    UILists.AmmoCount.TryGetValue(SelectedInvItem.ClassName, out tempBo); // Gun's ammo
-                    int ammoCount = tempBo[1] == "" ? 0 : Convert.ToInt32(tempBo[1]); // Gun ammo originally 0
+                    UILists.AmmoCount.TryGetValue(SelectedInvItem.ClassName, out ammoEntry); // Gun's ammo
+                    int ammoCount = ammoEntry[1] == "" ? 0 : Convert.ToInt32(ammoEntry[1]); // Gun ammo originally 0
                     for (int i = 0; i < GunModList.Count; i++)
                     { // Loop through to add ammo counts from the mod
                         int modCount = 0;
@@ -776,15 +776,15 @@ namespace Community_Editor
                         // Mod entries are keyed by the text after the last '.', e.g. "A.B.ModName"
                         // looks up "ModName".
                         int endIndex = modItem.LastIndexOf('.') + 1; // End of leading and beginning of class name
-                        if (UILists.AmmoCount.TryGetValue(modItem.Substring(endIndex, modItem.Length - endIndex), out tempBo))
+                        if (UILists.AmmoCount.TryGetValue(modItem.Substring(endIndex, modItem.Length - endIndex), out ammoEntry))
                         {
                             // A "Rep" mod replaces the whole total with its own value and ends the
                             // loop, so later mods do not count. For example, a base of 30 with
                             // mods +10 and +5 gives 45, but a Rep mod of 20 gives 20.
-                            if (tempBo[0] == "Rep") // The first index is zero, but then comes a rep
-                                return Convert.ToInt32(tempBo[1]);
+                            if (ammoEntry[0] == "Rep") // The first index is zero, but then comes a rep
+                                return Convert.ToInt32(ammoEntry[1]);
                             else
-                                modCount = Convert.ToInt32(tempBo[1]);
+                                modCount = Convert.ToInt32(ammoEntry[1]);
                         }
                         ammoCount += modCount;
                     }
@@ -816,8 +816,7 @@ namespace Community_Editor
                     // Only visible items are written.
                     if (InventoryList[i].Items[j].Item.IsVisible)
                     {
-                        CoreItem tempItem = InventoryList[i].Items[j].Item;
-                        toExport.AddRange(ItemToString(tempItem));
+                        toExport.AddRange(ItemToString(InventoryList[i].Items[j].Item));
                     }
                 }
             }
@@ -859,9 +858,9 @@ namespace Community_Editor
                 int indexOrder = Convert.ToInt32(TheItem.TheSubs[0].TheStats[0].Value);
                 // A gun's amount line holds its ammo entry's stack, found through AmmoOrder as in
                 // the selection. The ammo class is exported on its own line.
-                CoreItem TempAmmoPass = InventoryList[0].Item.TheSubs[AmmoOrder.IndexOf(indexOrder)];
-                AmountStack = TempAmmoPass.TheSubs[0].TheStats[0].Value;
-                AmmoType = ItemClassList["Ammo"][Convert.ToInt32(TempAmmoPass.TheStats[1].Value)].Value;
+                CoreItem linkedAmmo = InventoryList[0].Item.TheSubs[AmmoOrder.IndexOf(indexOrder)];
+                AmountStack = linkedAmmo.TheSubs[0].TheStats[0].Value;
+                AmmoType = ItemClassList["Ammo"][Convert.ToInt32(linkedAmmo.TheStats[1].Value)].Value;
                 for (int i = 0; i < TheItem.TheSubs[1].TheStats.Count; i++)
                 {
                     Mods.Add(ItemClassList["RangedWeaponMod"][Convert.ToInt32(TheItem.TheSubs[1].TheStats[i].Value)].Value);
@@ -952,21 +951,21 @@ namespace Community_Editor
                         AddItem(theImports[i], Attributes[1], "");
                         // The newest item in the RangedWeapon list is the gun added above, because
                         // the ammo line goes to a different list.
-                        CoreItem tempo = InventoryList[TypeIndex["RangedWeapon"][1]].Items.Last().Item;
+                        CoreItem gun = InventoryList[TypeIndex["RangedWeapon"][1]].Items.Last().Item;
                         // Link the gun to the ammo entry just added
-                        tempo.TheSubs[0].TheStats[0].Value = Convert.ToString(ItemOrder.TheStats.Count() - 1);
-                        int indexor = tempo.TheSubs[1].TheStats.Count > 0 ? tempo.TheSubs[1].TheStats.Max(y => y.Index) + 1 : 0;
+                        gun.TheSubs[0].TheStats[0].Value = Convert.ToString(ItemOrder.TheStats.Count() - 1);
+                        int nextModIndex = gun.TheSubs[1].TheStats.Count > 0 ? gun.TheSubs[1].TheStats.Max(y => y.Index) + 1 : 0;
                         if (modCount > 0)
                         {
                             CheckExists("RangedWeaponMod");
                             for (int j = 0; j < modCount; j++)
                             {
                                 string modClassIndex = ClassIndex(theImports[i + j + 1]);
-                                tempo.TheSubs[1].TheStats.Add(new SaveObject()
+                                gun.TheSubs[1].TheStats.Add(new SaveObject()
                                 {
-                                    Index = indexor, PropertyName = "ModClassIndices", PropertyType = "IntProperty", Value = modClassIndex
+                                    Index = nextModIndex, PropertyName = "ModClassIndices", PropertyType = "IntProperty", Value = modClassIndex
                                 });
-                                indexor += 1;
+                                nextModIndex += 1;
                             }
                         }
                         // Skips the mod lines just consumed. Together with the i++ above, the next

@@ -40,10 +40,10 @@ namespace Community_Editor
                     // This strips the 13-character "ItemInstances" suffix, so
                     // "RangedWeaponItemInstances" becomes "RangedWeapon". Names shorter than 13
                     // characters throw.
-                    string temp = selectedinvitem.Item.PropertyName.Remove(selectedinvitem.Item.PropertyName.Length - 13);
+                    string itemType = selectedinvitem.Item.PropertyName.Remove(selectedinvitem.Item.PropertyName.Length - 13);
 
 
-                    if (temp == "RangedWeapon")
+                    if (itemType == "RangedWeapon")
                     {
                         GunModList = selectedinvitem.Item.TheSubs[1].TheStats;
                         AmountText = "Ammo:";
@@ -87,8 +87,8 @@ namespace Community_Editor
                         DuraVis = Visibility.Hidden;
                     }
 
-                    ItemClassChange = UILists.ClassLists[temp];
-                    switchitemclass = ItemClassList[temp][Convert.ToInt32(selectedinvitem.Item.TheStats.First(x => x.PropertyName == "ClassIndex").Value)].Value;
+                    ItemClassChange = UILists.ClassLists[itemType];
+                    switchitemclass = ItemClassList[itemType][Convert.ToInt32(selectedinvitem.Item.TheStats.First(x => x.PropertyName == "ClassIndex").Value)].Value;
 
 
                     OnPropertyChanged("SwitchItemClass");
@@ -170,16 +170,16 @@ namespace Community_Editor
                 switchitemclass = value;
                 if (value != null)
                 {
-                    string temp = SelectedInvItem.Item.PropertyName.Remove(SelectedInvItem.Item.PropertyName.Length - 13);
+                    string itemType = SelectedInvItem.Item.PropertyName.Remove(SelectedInvItem.Item.PropertyName.Length - 13);
 
                     SelectedInvItem.Item.TheStats.First(x => x.PropertyName == "ClassIndex").Value = ClassIndex(value);
 
                     // Classes missing from the display list still get written to ClassIndex. Only
                     // the shown name falls back to "ITEM NOT IN LIST".
-                    SelectedInvItem.ClassName = UILists.ClassLists[temp].TryGetValue(value, out string Dump) ? Dump : "ITEM NOT IN LIST";
+                    SelectedInvItem.ClassName = UILists.ClassLists[itemType].TryGetValue(value, out string shortName) ? shortName : "ITEM NOT IN LIST";
                     OnPropertyChanged("AmmoCount");
 
-                    if (temp == "RangedWeapon")
+                    if (itemType == "RangedWeapon")
                     {
                         // A class change on a gun also rewrites the class of its linked ammo entry
                         // to match the new gun.
@@ -201,8 +201,8 @@ namespace Community_Editor
             int ind = AmmoOrder.IndexOf(Convert.ToInt32(theGun.TheSubs[0].TheStats[0].Value));
 
             CoreItem theNewAmmo = InvenList[InventChoice].TheSubs[TypeIndex.Count].TheSubs[ind];
-            string ammoclass = ItemClassList["RangedWeapon"][Convert.ToInt32(theGun.TheStats[6].Value)].Value;
-            theNewAmmo.TheStats[1].Value = ClassIndex(UILists.GunAmmo[ammoclass]);
+            string gunClass = ItemClassList["RangedWeapon"][Convert.ToInt32(theGun.TheStats[6].Value)].Value;
+            theNewAmmo.TheStats[1].Value = ClassIndex(UILists.GunAmmo[gunClass]);
         }
         #endregion
         #region Item Count
@@ -316,7 +316,7 @@ namespace Community_Editor
         {
             get
             {
-                return new RelayCommand<CoreItem>(Duping => AddItem(Duping), CookedAmmo => true);
+                return new RelayCommand<CoreItem>(Duping => AddItem(Duping), item => true);
             }
         }
 
@@ -351,29 +351,29 @@ namespace Community_Editor
 
         private void AddItem(string theType, CoreItem theItem, string ClassIndex)
         {
-            ItemClass showIt = null;
+            ItemClass theList = null;
             if (TypeIndex.TryGetValue(theType, out int[] TheIndex))
             {
-                showIt = InventoryList[TheIndex[1]];
+                theList = InventoryList[TheIndex[1]];
             }
 
-            if (showIt != null)
+            if (theList != null)
             {
                 if (UILists.ClassLists[theType].TryGetValue(ItemClassList[theType][Convert.ToInt32(ClassIndex)].Value, out string nm))
                 {
-                    CoreItem theClass = showIt.Item;
+                    CoreItem theInv = theList.Item;
 
                     // Max + 1 rather than Count keeps indices unique when there are gaps. For
                     // indices 0, 1 and 4 the next is 5; an empty list starts at 0.
-                    int NextIndex = theClass.TheSubs.Count > 0 ? theClass.TheSubs.Max(x => x.Index) + 1 : 0;
+                    int NextIndex = theInv.TheSubs.Count > 0 ? theInv.TheSubs.Max(x => x.Index) + 1 : 0;
 
-                    theClass.TheSubs.Add(theItem);
-                    theClass.TheSubs.Last().Index = NextIndex;
+                    theInv.TheSubs.Add(theItem);
+                    theInv.TheSubs.Last().Index = NextIndex;
                     // Each added sub gets a matching stat entry with the same Index, so TheSubs
                     // and TheStats stay paired.
-                    theClass.TheStats.Add(new SaveObject { Index = NextIndex, PropertyName = theType + "ItemInstances", PropertyType = "StructProperty", TheType = theType + "ItemInstanceSave" });
+                    theInv.TheStats.Add(new SaveObject { Index = NextIndex, PropertyName = theType + "ItemInstances", PropertyType = "StructProperty", TheType = theType + "ItemInstanceSave" });
 
-                    showIt.Items.Add(new ItemClass { Item = theClass.TheSubs.Last(), ClassName = nm, ItemType = theType });
+                    theList.Items.Add(new ItemClass { Item = theInv.TheSubs.Last(), ClassName = nm, ItemType = theType });
                 }
                 else
                 {
@@ -389,11 +389,11 @@ namespace Community_Editor
 
         private void CheckExists(string newType)
         {
-            TypeIndex.TryGetValue(newType, out int[] GetRidOfError);
+            TypeIndex.TryGetValue(newType, out int[] theIndex);
             // A null entry means the type is wholly unknown and needs both arrays. An entry whose
             // second value is -1 already has its class array and only lacks the instance array. If
             // InventoryList is empty, the loop adds nothing.
-            if (GetRidOfError == null || GetRidOfError[1] == -1)
+            if (theIndex == null || theIndex[1] == -1)
             {
                 int InstanceTypeIndex = Array.IndexOf(UILists.InsertInstances, newType + "ItemInstances");
 
@@ -425,7 +425,7 @@ namespace Community_Editor
                 }
             }
 
-            if (GetRidOfError == null)
+            if (theIndex == null)
             {
                 int ClassTypeIndex = Array.IndexOf(UILists.InsertClasses, newType + "ItemClasses");
 
@@ -456,7 +456,7 @@ namespace Community_Editor
 
             // The structure changed, so InitItems runs again before any caller reads TypeIndex or
             // InventoryList.
-            if (GetRidOfError == null || GetRidOfError[1] == -1)
+            if (theIndex == null || theIndex[1] == -1)
             {
                 InitItems();
             }
@@ -626,13 +626,13 @@ namespace Community_Editor
 
                         int start = Modclass.LastIndexOf('.') + 1;
 
-                        if (UILists.AmmoCount.TryGetValue(Modclass.Substring(start, Modclass.Length - start), out string[] moddo))
+                        if (UILists.AmmoCount.TryGetValue(Modclass.Substring(start, Modclass.Length - start), out string[] modEntry))
                         {
-                            if (moddo[0] == "Rep")
+                            if (modEntry[0] == "Rep")
                             {
-                                return Convert.ToInt32(moddo[1]);
+                                return Convert.ToInt32(modEntry[1]);
                             }
-                            modmag = Convert.ToInt32(moddo[1]);
+                            modmag = Convert.ToInt32(modEntry[1]);
                         }
                         Magazine += modmag;
 
@@ -661,9 +661,7 @@ namespace Community_Editor
                 {
                     if (InventoryList[i].Items[j].Item.IsVisible)
                     {
-                        CoreItem item = InventoryList[i].Items[j].Item;
-
-                        exports.AddRange(ItemToString(item));
+                        exports.AddRange(ItemToString(InventoryList[i].Items[j].Item));
                     }
                 }
             }
@@ -686,9 +684,9 @@ namespace Community_Editor
 
             List<string> returner = new List<string>();
 
-            int deter = Convert.ToInt32(TheItem.TheStats.First(z => z.PropertyName == "ClassIndex").Value);
+            int classIndex = Convert.ToInt32(TheItem.TheStats.First(z => z.PropertyName == "ClassIndex").Value);
             string theType = TheItem.PropertyName.Remove(TheItem.PropertyName.Length - 13);
-            string theItem = ItemClassList[theType][deter].Value;
+            string itemName = ItemClassList[theType][classIndex].Value;
 
             CoreItem theAmount = TheItem.TheSubs.FirstOrDefault(z => z.PropertyName == "StackInfo");
             string itemamount = "null";
@@ -698,14 +696,14 @@ namespace Community_Editor
             }
 
             string theDurability = "null";
-            SaveObject ByteHolder = TheItem.TheStats.FirstOrDefault(z => z.PropertyName == "Durability");
-            if (ByteHolder != null)
+            SaveObject durability = TheItem.TheStats.FirstOrDefault(z => z.PropertyName == "Durability");
+            if (durability != null)
             {
                 // Cutting at the first ',' or '.' rewrites the stored Durability itself, not only
                 // the exported text. For example, "287.5" becomes "287".
-                ByteHolder.Value = ByteHolder.Value.Contains(',') ? ByteHolder.Value.Split(',')[0] : ByteHolder.Value;
-                ByteHolder.Value = ByteHolder.Value.Contains('.') ? ByteHolder.Value.Split('.')[0] : ByteHolder.Value;
-                theDurability = ByteHolder.Value;
+                durability.Value = durability.Value.Contains(',') ? durability.Value.Split(',')[0] : durability.Value;
+                durability.Value = durability.Value.Contains('.') ? durability.Value.Split('.')[0] : durability.Value;
+                theDurability = durability.Value;
             }
 
             if (theType == "RangedWeapon")
@@ -721,12 +719,12 @@ namespace Community_Editor
                 }
             }
 
-            string dump = theItem + "," + itemamount + "," + theDurability;
+            string mainLine = itemName + "," + itemamount + "," + theDurability;
             if (theType == "RangedWeapon")
             {
-                dump += "," + theModList.Count.ToString();
+                mainLine += "," + theModList.Count.ToString();
             }
-            returner.Add(dump);
+            returner.Add(mainLine);
 
             if (theType == "RangedWeapon")
             {
@@ -747,17 +745,17 @@ namespace Community_Editor
 
         private void ItemListImport()
         {
-            OpenFileDialog prw = new OpenFileDialog
+            OpenFileDialog dlg = new OpenFileDialog
             {
                 InitialDirectory = Directory.GetCurrentDirectory()
             };
-            prw.ShowDialog();
+            dlg.ShowDialog();
             // FileName stays "" when the dialog is cancelled.
-            if (prw.FileName != "")
+            if (dlg.FileName != "")
             {
 
                 InitItems();
-                InsertInventory(File.ReadAllLines(prw.FileName).ToList(), InventChoice);
+                InsertInventory(File.ReadAllLines(dlg.FileName).ToList(), InventChoice);
 
 
                 MessageBox.Show("Items Imported!");
@@ -799,14 +797,14 @@ namespace Community_Editor
                         // added.
                         TheGun.TheSubs[0].TheStats[0].Value = Convert.ToString(ItemOrder.TheStats.Count() - 1);
 
-                        int ModifyIndex = TheGun.TheSubs[1].TheStats.Count > 0 ? TheGun.TheSubs[1].TheStats.Max(y => y.Index) + 1 : 0;
+                        int nextModIndex = TheGun.TheSubs[1].TheStats.Count > 0 ? TheGun.TheSubs[1].TheStats.Max(y => y.Index) + 1 : 0;
                         if (modCount > 0)
                             CheckExists("RangedWeaponMod");
                         for (int j = 0; j < modCount; j++)
                         {
-                            string forword = ClassIndex(theImports[i + j + 1]);
-                            TheGun.TheSubs[1].TheStats.Add(new SaveObject { Index = ModifyIndex, PropertyName = "ModClassIndices", PropertyType = "IntProperty", Value = forword });
-                            ModifyIndex++;
+                            string modClassIndex = ClassIndex(theImports[i + j + 1]);
+                            TheGun.TheSubs[1].TheStats.Add(new SaveObject { Index = nextModIndex, PropertyName = "ModClassIndices", PropertyType = "IntProperty", Value = modClassIndex });
+                            nextModIndex++;
                         }
                         // This skips past the mod lines, so the loop resumes at the next item
                         // line.

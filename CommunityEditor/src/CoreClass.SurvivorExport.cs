@@ -59,13 +59,13 @@ namespace Community_Editor
                 {
                     ExportObj.Add(SurvObj.TheSubs[4].TheStats[i].Index + "," + SurvObj.TheSubs[4].TheStats[i].PropertyName + "," + SurvObj.TheSubs[4].TheStats[i].PropertyType + "," + SurvObj.TheSubs[4].TheStats[i].Value);
                 }
-                CoreItem core = SurvObj.TheSubs[5];
+                CoreItem skills = SurvObj.TheSubs[5];
                 // Each variable-length list is preceded by its count, so import knows how many
                 // lines to read.
-                ExportObj.Add(Convert.ToString(core.TheSubs.Count));
-                for (int i = 0; i < core.TheSubs.Count; i++)
+                ExportObj.Add(Convert.ToString(skills.TheSubs.Count));
+                for (int i = 0; i < skills.TheSubs.Count; i++)
                 {
-                    string value = core.TheSubs[i].TheStats[2].Value;
+                    string value = skills.TheSubs[i].TheStats[2].Value;
                     if (value != null && value.Contains("."))
                     {
                         value = value.Split('.')[0];
@@ -74,13 +74,13 @@ namespace Community_Editor
                     {
                         value = value.Split(',')[0];
                     }
-                    ExportObj.Add(core.TheSubs[i].TheStats[0].Value + "," + core.TheSubs[i].TheStats[1].Value + "," + value);
+                    ExportObj.Add(skills.TheSubs[i].TheStats[0].Value + "," + skills.TheSubs[i].TheStats[1].Value + "," + value);
                 }
-                CoreItem core2 = SurvObj.TheSubs[6];
+                CoreItem traits = SurvObj.TheSubs[6];
                 ExportObj.Add(Convert.ToString(SurvObj.TheSubs[6].TheSubs.Count));
-                for (int i = 0; i < core2.TheSubs.Count; i++)
+                for (int i = 0; i < traits.TheSubs.Count; i++)
                 {
-                    ExportObj.Add(core2.TheSubs[i].TheStats[0].Value);
+                    ExportObj.Add(traits.TheSubs[i].TheStats[0].Value);
                 }
 
                 // There are five equipment slots, written in order. An empty slot is the single
@@ -129,13 +129,13 @@ namespace Community_Editor
             SaveObject ItemType = ItemOrder.TheStats[ObjInd];
             // Drops the 16-character "EItemTypeIndex::" prefix, so "EItemTypeIndex::Ammo" gives
             // the TypeIndex key "Ammo".
-            string item2 = ItemType.Value.Substring(16);
+            string typeName = ItemType.Value.Substring(16);
             int ind = ItemOrder.TheStats.Where(x => x.Value == ItemType.Value).ToList().IndexOf(ItemType);
             // Instances subs follow the Classes subs, so TypeIndex.Count plus the type's instance
             // ordinal gives the sub's position. With 5 types and RangedWeapon as ordinal 3 this is
             // TheSubs[8]. ind counts only the ItemOrder entries of the same type, which is the
             // item's position in that type's instance list.
-            CoreItem item = InvenList[InventChoice].TheSubs[TypeIndex.Count + TypeIndex[item2][1]].TheSubs[ind];
+            CoreItem item = InvenList[InventChoice].TheSubs[TypeIndex.Count + TypeIndex[typeName][1]].TheSubs[ind];
             s.AddRange(ItemToString(item));
             return s;
         }
@@ -205,9 +205,8 @@ namespace Community_Editor
                     // excludes the upper bound.
                     if (temp[5] != "")
                     {
-                        int tempInt = rand.Next(1, 255);
                         string[] tempValues = temp[5].Split('.');
-                        tempValues[4] = Convert.ToString(tempInt);
+                        tempValues[4] = Convert.ToString(rand.Next(1, 255));
                         temp[5] = string.Join(".", tempValues);
                     }
                     // The fourth and fifth entries of this block both go into sub 2, matching the
@@ -341,7 +340,7 @@ namespace Community_Editor
                 EncObj.TheSubs[EncSub].TheSubs.Last().Index = index;
                 // The survivor's first stat takes the account counter, which is then incremented.
                 // A counter of 57 gives this survivor 57 and leaves 58.
-                EncObj.TheSubs[EncSub].TheSubs.Last().TheStats[0].Value = Convert.ToString(AcntData[0].TheStats[0].Value);
+                EncObj.TheSubs[EncSub].TheSubs.Last().TheStats[0].Value = AcntData[0].TheStats[0].Value;
                 AcntData[0].TheStats[0].Value = Convert.ToString(Convert.ToInt32(AcntData[0].TheStats[0].Value) + 1);
                 // The item lists are rebuilt so the imported guns' ammo links reach AmmoOrder.
                 InitItems();
@@ -352,11 +351,11 @@ namespace Community_Editor
                 Debug.Bug("Survivors must be later than Version 4.0.26");
             }
         }
-        private void AddToSurv(int offSet, int sub, int stat)
+        private void AddToSurv(int offSet, int sub, int slot)
         {
-            SurvObj.TheSubs[sub].TheSubs[stat].TheStats.Clear();
-            SurvObj.TheSubs[sub].TheSubs[stat].TheStats.Add(new SaveObject() { Index = 0, PropertyName = "Index", PropertyType = "IntProperty", Value = Convert.ToString(ItemOrder.TheStats.Count() - offSet) });
-            Terminate(SurvObj.TheSubs[sub].TheSubs[stat].TheStats);
+            SurvObj.TheSubs[sub].TheSubs[slot].TheStats.Clear();
+            SurvObj.TheSubs[sub].TheSubs[slot].TheStats.Add(new SaveObject() { Index = 0, PropertyName = "Index", PropertyType = "IntProperty", Value = Convert.ToString(ItemOrder.TheStats.Count() - offSet) });
+            Terminate(SurvObj.TheSubs[sub].TheSubs[slot].TheStats);
         }
 
         public bool BoxUnkillable
@@ -539,46 +538,46 @@ namespace Community_Editor
 
         private void InitItems()
         {
-            CoreItem MyObject = InvenList[InventChoice];
+            CoreItem inventory = InvenList[InventChoice];
 
             // The subs are the Classes lists, then the Instances lists, then the ItemOrder list
             // last. With 11 subs this gives 5 Classes (0-4), 5 Instances (5-9) and the order at
             // 10. With an even count such as 12 there is one extra Classes list, so Classes are
             // 0-5, Instances are 6-10 and the order is at 11.
-            int skipCount = (MyObject.TheSubs.Count - 1) / 2;
-            int skip = MyObject.TheSubs.Count % 2 != 0 ? 0 : 1;
+            int skipCount = (inventory.TheSubs.Count - 1) / 2;
+            int skip = inventory.TheSubs.Count % 2 != 0 ? 0 : 1;
             ItemClassList.Clear();
 
             for (int i = 0; i < skipCount + skip; i++)
             {
                 // Strips the 11-character "ItemClasses" suffix, so "AmmoItemClasses" is keyed as
                 // "Ammo".
-                ItemClassList[MyObject.TheSubs[i].PropertyName.Remove(MyObject.TheSubs[i].PropertyName.Length - 11)] = MyObject.TheSubs[i].TheStats;
+                ItemClassList[inventory.TheSubs[i].PropertyName.Remove(inventory.TheSubs[i].PropertyName.Length - 11)] = inventory.TheSubs[i].TheStats;
             }
-            ItemOrder = MyObject.TheSubs.Last();
+            ItemOrder = inventory.TheSubs.Last();
             AmmoOrder = ItemOrder.TheStats.Where(x => x.Value == "EItemTypeIndex::Ammo").Select(x => x.Index).ToList();
             InventoryList.Clear();
             for (int i = skipCount + skip; i < (skipCount * 2) + skip; i++)
             {
-                CoreItem AltItem = MyObject.TheSubs[i];
+                CoreItem instances = inventory.TheSubs[i];
 
                 var localItem = new System.Collections.ObjectModel.ObservableCollection<ItemClass>();
                 // Strips the 13-character "ItemInstances" suffix, so the type matches the
                 // ItemClassList key.
-                string type = AltItem.PropertyName.Remove(AltItem.PropertyName.Length - 13);
-                for (int j = 0; j < AltItem.TheSubs.Count; j++)
+                string type = instances.PropertyName.Remove(instances.PropertyName.Length - 13);
+                for (int j = 0; j < instances.TheSubs.Count; j++)
                 {
-                    int Index = Convert.ToInt32(AltItem.TheSubs[j].TheStats.First(z => z.PropertyName == "ClassIndex").Value);
+                    int Index = Convert.ToInt32(instances.TheSubs[j].TheStats.First(z => z.PropertyName == "ClassIndex").Value);
 
                     // ClassIndex 255 marks an item with no class; it gets an empty name and
                     // normally ends up as "ITEM NOT IN LIST".
                     string ItemName = Index == 255 ? "" : ItemClassList[type][Index].Value;
                     string cname = UILists.ClassLists[type].TryGetValue(ItemName, out cname) ? cname : "ITEM NOT IN LIST";
-                    localItem.Add(new ItemClass() { Item = AltItem.TheSubs[j], ItemType = type, ClassName = cname });
+                    localItem.Add(new ItemClass() { Item = instances.TheSubs[j], ItemType = type, ClassName = cname });
                 }
                 InventoryList.Add(new ItemClass
                 {
-                    Item = AltItem,
+                    Item = instances,
                     ClassName = UILists.ClassChange[type + "ItemInstances"] + " (" + localItem.Count.ToString() + ")",
                     Items = new System.Collections.ObjectModel.ObservableCollection<ItemClass>(localItem.OrderBy(y => y.ClassName).ToList())
                 });
@@ -608,22 +607,22 @@ namespace Community_Editor
         private void BuildIndex()
         {
             TypeIndex.Clear();
-            CoreItem MyObject = InvenList[InventChoice];
+            CoreItem inventory = InvenList[InventChoice];
 
             int IndexCount = 0;
-            for (int i = 0; i < MyObject.TheSubs.Count; i++)
+            for (int i = 0; i < inventory.TheSubs.Count; i++)
             {
-                if (MyObject.TheSubs[i].PropertyName.EndsWith("Classes"))
+                if (inventory.TheSubs[i].PropertyName.EndsWith("Classes"))
                 {
                     // The value is {position of the Classes sub, instance ordinal}, and the
                     // ordinal stays -1 until the matching Instances sub is seen. An Instances sub
                     // must come after its Classes sub, or its key is missing and the lookup
                     // throws.
-                    TypeIndex.Add(MyObject.TheSubs[i].PropertyName.Remove(MyObject.TheSubs[i].PropertyName.Length - 11), new int[] { i, -1 });
+                    TypeIndex.Add(inventory.TheSubs[i].PropertyName.Remove(inventory.TheSubs[i].PropertyName.Length - 11), new int[] { i, -1 });
                 }
-                else if (MyObject.TheSubs[i].PropertyName.EndsWith("Instances"))
+                else if (inventory.TheSubs[i].PropertyName.EndsWith("Instances"))
                 {
-                    TypeIndex[MyObject.TheSubs[i].PropertyName.Remove(MyObject.TheSubs[i].PropertyName.Length - 13)][1] = IndexCount;
+                    TypeIndex[inventory.TheSubs[i].PropertyName.Remove(inventory.TheSubs[i].PropertyName.Length - 13)][1] = IndexCount;
                     IndexCount++;
                 }
             }
