@@ -92,9 +92,9 @@ namespace Community_Editor
 
 				List<string> TheTypes = new List<string> { "BackpackItem", "MeleeItem", "CloseCombatItem", "RangedItem", "RucksackItem" };
 
-				// The bound of 5 matches the length of TheTypes. Each equipment slot gets a stat
-				// and a sub with the same Index, and the sub's own Index stat starts at -1.
-				for (int i = 0; i < 5; i++)
+				// Each equipment slot gets a stat and a sub with the same Index, and the sub's own
+				// Index stat starts at -1.
+				for (int i = 0; i < TheTypes.Count; i++)
 				{
 					TheSubs[7].TheStats.Add(new SaveObject { Index = i, PropertyName = TheTypes[i], PropertyType = "StructProperty", TheType = "ItemInstanceSave" });
 					TheSubs[7].TheSubs.Add(new CoreItem { Index = i, PropertyName = TheTypes[i], SubStruct = "ItemInstanceSave" });

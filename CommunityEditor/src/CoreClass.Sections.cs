@@ -104,17 +104,17 @@ namespace Community_Editor
         /// </summary>
         private void SubToString(CoreItem thisExport)
         {
-            var curStat = thisExport.TheStats;
+            var stats = thisExport.TheStats;
             // Header fields are
             // Index;PropertyName;PropertyType;SubStruct;ArrayType;subCount;statCount. The counts
             // tell the reader how many lines belong to this item. Field values must not contain
             // ';' or the split on import misaligns.
             FileExport.Add(string.Join(";", thisExport.Index, thisExport.PropertyName, thisExport.PropertyType, thisExport.SubStruct, thisExport.ArrayType, thisExport.TheSubs.Count(), thisExport.TheStats.Count()));
-            for (var i = 0; i < curStat.Count; i++) {
+            for (var i = 0; i < stats.Count; i++) {
                 // A null TheType or Hidden is written as an empty field. On import TheType comes back
                 // as "" rather than null, so lookups that match TheType == null will not find
                 // imported stats. Hidden is written as hex with the dashes removed.
-                FileExport.Add(string.Join(";", curStat[i].Index, curStat[i].PropertyName, curStat[i].PropertyType, curStat[i].Value, curStat[i].Value2, curStat[i].Value3, curStat[i].Value4, curStat[i].TheType == null ? "" : curStat[i].TheType, curStat[i].Hidden == null ? "" : BitConverter.ToString(curStat[i].Hidden).Replace("-", "")));
+                FileExport.Add(string.Join(";", stats[i].Index, stats[i].PropertyName, stats[i].PropertyType, stats[i].Value, stats[i].Value2, stats[i].Value3, stats[i].Value4, stats[i].TheType == null ? "" : stats[i].TheType, stats[i].Hidden == null ? "" : BitConverter.ToString(stats[i].Hidden).Replace("-", "")));
             }
             for(var i = 0;i < thisExport.TheSubs.Count; i++) {
                 SubToString(thisExport.TheSubs[i]);
@@ -196,10 +196,10 @@ namespace Community_Editor
                 Application.Current.Windows.OfType<ImportWindow>().First().Close();
                 // The file's first line is the header of the top-level item. Its fields also build
                 // the stat that points at the new sub.
-                var aimp = FileExport[0].Split(';');
+                var topHeader = FileExport[0].Split(';');
                 // Returns the index of the line after the last one consumed. This equals
                 // FileExport.Count only when every line was used, which is the success test below.
-                int ff = AddTheSub(CoreImport, 0);
+                int nextLine = AddTheSub(CoreImport, 0);
                 // The index chosen in the window replaces the one read from the file.
                 CoreImport.Index = Import2;
                 // Positions past the end are clamped to Count so Insert appends instead of
@@ -215,8 +215,8 @@ namespace Community_Editor
                 // TheType takes the ArrayType field when it is present, otherwise the SubStruct
                 // field. For example, "3;Items;ArrayProperty;;StrProperty;0;0" gives TheType
                 // "StrProperty".
-                SelectedSection.TheStats.Insert(Import1, new SaveObject {Index = Import2, PropertyName = aimp[1], PropertyType = aimp[2], TheType = aimp[4]=="" ? aimp[3] : aimp[4]});
-                MessageBox.Show(ff == FileExport.Count ? "Import Succesful" : "Bad things happened");
+                SelectedSection.TheStats.Insert(Import1, new SaveObject {Index = Import2, PropertyName = topHeader[1], PropertyType = topHeader[2], TheType = topHeader[4]=="" ? topHeader[3] : topHeader[4]});
+                MessageBox.Show(nextLine == FileExport.Count ? "Import Succesful" : "Bad things happened");
             }
             
         }
@@ -237,7 +237,7 @@ namespace Community_Editor
                 // header[6] is the stat count and header[5] the sub count. Stats are read first to
                 // match the export order.
                 for (var i = 0; i < Convert.ToInt32(header[6]); i++) {
-                    var sp = FileExport[fileLine].Split(';').ToArray();
+                    var sp = FileExport[fileLine].Split(';');
                     var newStat = new SaveObject {
                         Index = Convert.ToInt32(sp[0]),
                         PropertyName = sp[1],
@@ -253,11 +253,11 @@ namespace Community_Editor
                     fileLine++;
                 }
                 for (int i = 0; i < Convert.ToInt32(header[5]); i++) {
-                    var name = new CoreItem();
+                    var child = new CoreItem();
                     // Each child returns where it stopped, so the next sibling starts at the right
                     // line.
-                    fileLine = AddTheSub(name, fileLine);
-                    newSub.TheSubs.Add(name);
+                    fileLine = AddTheSub(child, fileLine);
+                    newSub.TheSubs.Add(child);
                 }
             }
             return fileLine;
@@ -437,7 +437,7 @@ namespace Community_Editor
                 }
                 else
                 {
-                    ndcheck.Value = Convert.ToString(value);
+                    ndcheck.Value = value;
                 }
                 OnPropertyChanged("NDaysSurv");
             }
@@ -548,20 +548,20 @@ namespace Community_Editor
         /// </summary>
         private string GetResources(CoreItem obj, string stat, string type = null)
         {
-            var fres = obj.TheStats.FirstOrDefault(x => x.PropertyName == stat && x.TheType == type);
-            return fres != null ? fres.Value : "0";
+            var existing = obj.TheStats.FirstOrDefault(x => x.PropertyName == stat && x.TheType == type);
+            return existing != null ? existing.Value : "0";
         }
         /// <summary>
-        /// Updates the matching stat, or inserts a new one after the stat named offset. If offset
+        /// Updates the matching stat, or inserts a new one after the stat named afterStat. If afterStat
         /// is also missing, FindIndex gives -1 and the stat goes to the front. The new Index is the
         /// count before insertion, e.g. 5 stats give Index 5.
         /// </summary>
-        private void SetResource(CoreItem obj, string stat, string prop, string type, string value, string offset)
+        private void SetResource(CoreItem obj, string stat, string prop, string type, string value, string afterStat)
         {
-            var fres = obj.TheStats.FirstOrDefault(x => x.PropertyName == stat && x.TheType == type);
-            if (fres == null)
+            var existing = obj.TheStats.FirstOrDefault(x => x.PropertyName == stat && x.TheType == type);
+            if (existing == null)
             {
-                int i = obj.TheStats.FindIndex(x => x.PropertyName == offset);
+                int i = obj.TheStats.FindIndex(x => x.PropertyName == afterStat);
                 obj.TheStats.Insert(i + 1, new SaveObject {
                     Index = obj.TheStats.Count(),
                     PropertyName = stat,
@@ -572,7 +572,7 @@ namespace Community_Editor
             }
             else
             {
-                fres.Value = Convert.ToString(value);
+                existing.Value = value;
             }
         }
 
@@ -660,8 +660,8 @@ namespace Community_Editor
         private void HarvestBloaters()
         {
             // One past the highest existing Index, or 0 when there are no stats. It is computed
-            // once, so the second flag uses nema+1 and the two never share an Index.
-            int nema = MapData.TheSubs[16].TheStats.Count > 0 ? MapData.TheSubs[16].TheStats.Max(x => x.Index) + 1 : 0;
+            // once, so the second flag uses nextIndex+1 and the two never share an Index.
+            int nextIndex = MapData.TheSubs[16].TheStats.Count > 0 ? MapData.TheSubs[16].TheStats.Max(x => x.Index) + 1 : 0;
             // The check reads TheStats[0] of every sub, so each existing sub must have at least
             // one stat.
             if (MapData.TheSubs[16].TheSubs.FirstOrDefault(x => x.TheStats[0].Value == "GLOBAL_EnableBloaterHarvest") == null)
@@ -669,24 +669,24 @@ namespace Community_Editor
                 // Each flag needs a StructProperty stat and a CoreItem with the same Index. The
                 // stat and its sub are paired by that Index.
                 MapData.TheSubs[16].TheStats.Add(new SaveObject {
-                    Index = nema,
+                    Index = nextIndex,
                     PropertyName = "SaveProperties",
                     PropertyType = "StructProperty",
                     TheType = "MapSaveProperty"
                 });
                 MapData.TheSubs[16].TheSubs.Add(new CoreItem {
-                    Index = nema,
+                    Index = nextIndex,
                     PropertyName = "MapSaveProperty",
                     SubStruct = "MapSaveProperty"
                 });
-                var newNeme = MapData.TheSubs[16].TheSubs.Last();
-                newNeme.TheStats.Add(new SaveObject {
+                var harvestFlag = MapData.TheSubs[16].TheSubs.Last();
+                harvestFlag.TheStats.Add(new SaveObject {
                     Index = 0,
                     PropertyName = "Name",
                     PropertyType = "NameProperty",
                     Value = "GLOBAL_EnableBloaterHarvest"
                 });
-                newNeme.TheStats.Add(new SaveObject {
+                harvestFlag.TheStats.Add(new SaveObject {
                     Index = 1,
                     PropertyName = "Value",
                     PropertyType = "IntProperty",
@@ -694,15 +694,15 @@ namespace Community_Editor
                 });
                 // The array stat at Index 2 is paired with the empty PropertyDebugHistory sub
                 // added below.
-                newNeme.TheStats.Add(new SaveObject {
+                harvestFlag.TheStats.Add(new SaveObject {
                     Index = 2,
                     PropertyName = "PropertyDebugHistory",
                     PropertyType = "ArrayProperty",
                     TheType = "StrProperty"
                 });
                 // The end marker gets Index 3, after Name, Value and PropertyDebugHistory.
-                Terminate(newNeme.TheStats);
-                newNeme.TheSubs.Add(new CoreItem {
+                Terminate(harvestFlag.TheStats);
+                harvestFlag.TheSubs.Add(new CoreItem {
                     Index = 2,
                     PropertyName = "PropertyDebugHistory",
                     ArrayType = "StrProperty"
@@ -718,37 +718,37 @@ namespace Community_Editor
             if (MapData.TheSubs[16].TheSubs.FirstOrDefault(x => x.TheStats[0].Value == "GLOBAL_PostWallTutorialMission") == null) {
 
                 MapData.TheSubs[16].TheStats.Add(new SaveObject {
-                    Index = nema+1,
+                    Index = nextIndex+1,
                     PropertyName = "SaveProperties",
                     PropertyType = "StructProperty",
                     TheType = "MapSaveProperty"
                 });
                 MapData.TheSubs[16].TheSubs.Add(new CoreItem {
-                    Index = nema+1,
+                    Index = nextIndex+1,
                     PropertyName = "MapSaveProperty",
                     SubStruct = "MapSaveProperty"
                 });
-                var newNeme2 = MapData.TheSubs[16].TheSubs.Last();
-                newNeme2.TheStats.Add(new SaveObject {
+                var tutorialFlag = MapData.TheSubs[16].TheSubs.Last();
+                tutorialFlag.TheStats.Add(new SaveObject {
                     Index = 0,
                     PropertyName = "Name",
                     PropertyType = "NameProperty",
                     Value = "GLOBAL_PostWallTutorialMission"
                 });
-                newNeme2.TheStats.Add(new SaveObject {
+                tutorialFlag.TheStats.Add(new SaveObject {
                     Index = 1,
                     PropertyName = "Value",
                     PropertyType = "IntProperty",
                     Value = "1"
                 });
-                newNeme2.TheStats.Add(new SaveObject {
+                tutorialFlag.TheStats.Add(new SaveObject {
                     Index = 2,
                     PropertyName = "PropertyDebugHistory",
                     PropertyType = "ArrayProperty",
                     TheType = "StrProperty"
                 });
-                Terminate(newNeme2.TheStats);
-                newNeme2.TheSubs.Add(new CoreItem {
+                Terminate(tutorialFlag.TheStats);
+                tutorialFlag.TheSubs.Add(new CoreItem {
                     Index = 2,
                     PropertyName = "PropertyDebugHistory",
                     ArrayType = "StrProperty"

@@ -106,8 +106,8 @@ namespace Community_Editor
                 // Stat lines have nine fields. A null TheType or Hidden is written as an empty
                 // field. Hidden is written as hex without the BitConverter dashes, so bytes 0A 1B
                 // become "0A1B".
-                string[] thatLine = { theStats[i].Index.ToString(), theStats[i].PropertyName, theStats[i].PropertyType, theStats[i].Value, theStats[i].Value2, theStats[i].Value3, theStats[i].Value4, theStats[i].TheType ?? "", theStats[i].Hidden == null ? "" : BitConverter.ToString(theStats[i].Hidden).Replace("-","") };
-                FileExport.Add(String.Join(";", thatLine));
+                string[] statLine = { theStats[i].Index.ToString(), theStats[i].PropertyName, theStats[i].PropertyType, theStats[i].Value, theStats[i].Value2, theStats[i].Value3, theStats[i].Value4, theStats[i].TheType ?? "", theStats[i].Hidden == null ? "" : BitConverter.ToString(theStats[i].Hidden).Replace("-","") };
+                FileExport.Add(String.Join(";", statLine));
             }
 
             // Subs follow this item's stats, depth first, which is the order AddTheSub reads them.
@@ -160,14 +160,14 @@ namespace Community_Editor
 
         private void SubImp()
         {
-            Microsoft.Win32.OpenFileDialog saveDlg = new Microsoft.Win32.OpenFileDialog();
-            saveDlg.ShowDialog();
-            if (saveDlg.FileName != "")
+            Microsoft.Win32.OpenFileDialog openDlg = new Microsoft.Win32.OpenFileDialog();
+            openDlg.ShowDialog();
+            if (openDlg.FileName != "")
             {
                 // FileExport also serves as the import buffer. CoreImport is reset so a previous
                 // import is never reused. The window gets this instance as DataContext, so it sets
                 // Import0 to Import2 here and runs ImportSub.
-                FileExport = File.ReadAllLines(saveDlg.FileName).ToList();
+                FileExport = File.ReadAllLines(openDlg.FileName).ToList();
                 CoreImport = new CoreItem();
                 Window InfoWind = new ImportWindow(){Owner = Application.Current.MainWindow, DataContext = this};
                 InfoWind.Show();
@@ -186,7 +186,7 @@ namespace Community_Editor
                     string[] lineOne = FileExport[0].Split(';');
                     // Fills CoreImport from the whole buffer before it is inserted. Its Index is
                     // then replaced by Import2.
-                    int thisLine = AddTheSub(CoreImport, 0);
+                    int nextLine = AddTheSub(CoreImport, 0);
                     CoreImport.Index = Import2;
                     // A position past the end is clamped so Insert appends instead of throwing.
                     // Import1 is clamped the same way for TheStats.
@@ -202,7 +202,7 @@ namespace Community_Editor
                     // Success means the recursion read exactly every line of the file. Stopping
                     // short or running on means the counts in the header lines and the lines
                     // themselves did not agree.
-                    MessageBox.Show(thisLine == FileExport.Count ? "Import Succesful" : "Bad things happened");
+                    MessageBox.Show(nextLine == FileExport.Count ? "Import Succesful" : "Bad things happened");
                 }
             }
         }
@@ -227,16 +227,16 @@ namespace Community_Editor
                 //Add the stats of this sub, then its subs
                 for (int j = 0; j < Convert.ToInt32(oneLine[6]); j++)
                 {
-                    string[] stuffLine = FileExport[fileLine].Split(';').ToArray();
-                    SaveObject thisStat = new SaveObject(){ Index = Convert.ToInt32(stuffLine[0]), PropertyName = stuffLine[1], PropertyType = stuffLine[2], Value= stuffLine[3], Value2 = stuffLine[4], Value3 = stuffLine[5], Value4 = stuffLine[6], TheType = stuffLine[7], Hidden = Utils.StringToByteArray(stuffLine[8]) };
+                    string[] statFields = FileExport[fileLine].Split(';');
+                    SaveObject thisStat = new SaveObject(){ Index = Convert.ToInt32(statFields[0]), PropertyName = statFields[1], PropertyType = statFields[2], Value= statFields[3], Value2 = statFields[4], Value3 = statFields[5], Value4 = statFields[6], TheType = statFields[7], Hidden = Utils.StringToByteArray(statFields[8]) };
                     newSub.TheStats.Add(thisStat);
                     fileLine++;
                 }
                 for (int j = 0; j < Convert.ToInt32(oneLine[5]); j++)
                 {
-                    CoreItem newStat = new CoreItem();
-                    fileLine = this.AddTheSub(newStat, fileLine);
-                    newSub.TheSubs.Add(newStat);
+                    CoreItem child = new CoreItem();
+                    fileLine = this.AddTheSub(child, fileLine);
+                    newSub.TheSubs.Add(child);
                 }
             }
 
@@ -347,8 +347,7 @@ namespace Community_Editor
             // Index is the count before the add, so the terminator takes the next position: with
             // three stats it gets Index 3. Call this after the other stats are added, as
             // HarvestBloaters does.
-            SaveObject Terminator = new SaveObject() { Index = terminal.Count, PropertyName = "None", PropertyType = "Terminator", Value = "NONE!" };
-            terminal.Add(Terminator);
+            terminal.Add(new SaveObject() { Index = terminal.Count, PropertyName = "None", PropertyType = "Terminator", Value = "NONE!" });
         }
 
         private void PrintStruct(CoreItem item)
@@ -388,7 +387,7 @@ namespace Community_Editor
                         CommData.TheStats.Insert(index + 1, new SaveObject(){Index = CommData.TheStats.Count, PropertyName = "DaysSurvivedOnHardOrNightmare", PropertyType = "IntProperty", Value =value});
                 }
                 else
-                    existing.Value = Convert.ToString(value);
+                    existing.Value = value;
                 OnPropertyChanged("NDaysSurv");
             }
         }
@@ -502,19 +501,19 @@ namespace Community_Editor
         }
         /// <summary>
         /// Updates the stat matched by name and TheType. When none exists, it inserts one right
-        /// after the first stat named offset. If offset is not found, FindIndex gives -1 and the
+        /// after the first stat named afterStat. If afterStat is not found, FindIndex gives -1 and the
         /// new stat goes first. Index is set to the list count, so it does not match the position.
         /// </summary>
-        private void SetResource(CoreItem obj, string stat, string prop, string type, string value, string offset)
+        private void SetResource(CoreItem obj, string stat, string prop, string type, string value, string afterStat)
         {
             SaveObject existing = obj.TheStats.FirstOrDefault(x => (x.PropertyName == stat && x.TheType == type));
             if (existing == null)
             {
-                int index = obj.TheStats.FindIndex(x => x.PropertyName == offset);
+                int index = obj.TheStats.FindIndex(x => x.PropertyName == afterStat);
                 obj.TheStats.Insert(index+1, new SaveObject(){Index = obj.TheStats.Count(), PropertyName = stat, PropertyType = prop, TheType = type, Value = value});
                 return;
             }
-            existing.Value = Convert.ToString(value);
+            existing.Value = value;
         }
         public ICommand MapButton => new RelayCommand(RevealMap);
 
