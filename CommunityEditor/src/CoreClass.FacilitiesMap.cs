@@ -15,8 +15,8 @@ namespace Community_Editor
         {
             var ItemString = GetItemType(classString);
             var thelist = ItemClassList.TryGetValue(ItemString, out var IL) ? ItemClassList[ItemString] : null;
-            var test = ItemClassList[ItemString].FirstOrDefault(x => x.Value == classString);
-            if (test == null)
+            var existing = ItemClassList[ItemString].FirstOrDefault(x => x.Value == classString);
+            if (existing == null)
             {
                 thelist.Add(new SaveObject
                 {
@@ -30,7 +30,7 @@ namespace Community_Editor
                 return Convert.ToString(thelist.Count - 1);
             }
 
-            return Convert.ToString(thelist.IndexOf(test));
+            return Convert.ToString(thelist.IndexOf(existing));
         }
 
         private string GetItemType(string classString)
@@ -114,9 +114,9 @@ namespace Community_Editor
                     return;
 
                 FacObj.TheStats[1].Value = value;
-                var help = FacObj;
+                var selectedFacility = FacObj;
                 OnPropertyChanged("FacilityList");
-                FacObj = help;
+                FacObj = selectedFacility;
                 OnPropertyChanged("FacChangeclass");
             }
         }
@@ -207,7 +207,7 @@ namespace Community_Editor
                 if (FacObj != null)
                 {
                     var slotID = FacObj.TheStats[0].Value;
-                    var featID = FacObj.TheStats[1].Value;
+                    var facilityClass = FacObj.TheStats[1].Value;
                     var slotcounter = CoreData[0].TheSubs[5].TheSubs[1].TheSubs.FindIndex(x =>
                         x.TheStats[0].Value == slotID);
                     if (slotcounter == -1)
@@ -229,7 +229,7 @@ namespace Community_Editor
                         CoreData[0].TheSubs[5].TheSubs[1].TheSubs.Last().TheStats.Add(new SaveObject
                         {
                             Index = 1, PropertyName = "facility", PropertyType = "AssetObjectProperty",
-                            Value = featID
+                            Value = facilityClass
                         });
                         CoreData[0].TheSubs[5].TheSubs[1].TheSubs.Last().TheStats.Add(new SaveObject
                         {
@@ -274,12 +274,12 @@ namespace Community_Editor
             for (var i = 0; i < 2; i++)
                 if (BoonList.Count == 0 || !BoonList[0].TheStats[0].Value.EndsWith(Convert.ToString(i)))
                 {
-                    var newb = CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs[0];
-                    var chh = CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheStats.Max(y => y.Index) + 1;
+                    var template = CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs[0];
+                    var newIndex = CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheStats.Max(y => y.Index) + 1;
                     CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheStats.Add(new SaveObject
-                        {Index = chh, PropertyName = "", PropertyType = "", TheType = ""});
-                    CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs.Add(new CoreItem(newb));
-                    CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs.Last().Index = chh;
+                        {Index = newIndex, PropertyName = "", PropertyType = "", TheType = ""});
+                    CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs.Add(new CoreItem(template));
+                    CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs.Last().Index = newIndex;
                     CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs.Last().TheStats[0].Value =
                         "LegacyBoon" + Convert.ToString(i);
                     CommData.TheSubs[2].TheSubs[0].TheSubs[0].TheSubs.Last().TheStats[1].Value =

@@ -240,12 +240,12 @@ namespace Community_Editor
             if (!isOpen)
             {
                 //Make new window for the backups and set context to the core class to gain access to modified viewmodels via xaml
-                BackupWindow SetWind = new BackupWindow
+                BackupWindow BackupWind = new BackupWindow
                 {
                     DataContext = this
                 };
                 //display window
-                SetWind.Show();
+                BackupWind.Show();
             }
         }
         public ICommand BackupButton { get { return new RelayCommand<string>((foldername) => LoadBackup(foldername)); } }
@@ -258,13 +258,13 @@ namespace Community_Editor
         }
         void SteamBackup(string foldername)
         {
-            // BP is relative, so it is resolved against the current working directory.
-            string BP = "Backups\\" + foldername + "\\Steam";
-            // GBP is the parent of the save directory and ends in a separator. For example
-            // C:\A\Steam gives C:\A\, so GBP + "saveTemp" is a sibling of the save folder.
-            string GBP = Path.GetFullPath(Path.Combine(SteamDirectory, "..\\"));
+            // backupDir is relative, so it is resolved against the current working directory.
+            string backupDir = "Backups\\" + foldername + "\\Steam";
+            // saveParentDir is the parent of the save directory and ends in a separator. For example
+            // C:\A\Steam gives C:\A\, so saveParentDir + "saveTemp" is a sibling of the save folder.
+            string saveParentDir = Path.GetFullPath(Path.Combine(SteamDirectory, "..\\"));
             //Is the backup folder there
-            if (string.IsNullOrEmpty(foldername) || (!Directory.Exists(BP)))
+            if (string.IsNullOrEmpty(foldername) || (!Directory.Exists(backupDir)))
             {
                 System.Windows.MessageBox.Show("That save folder doesn't exist!");
                 return;
@@ -275,14 +275,14 @@ namespace Community_Editor
             // Directory.Move needs it to be absent.
             try
             {
-                if (Directory.Exists(GBP + "saveTemp"))
+                if (Directory.Exists(saveParentDir + "saveTemp"))
                 {
-                    Directory.Delete(GBP + "saveTemp", true);
+                    Directory.Delete(saveParentDir + "saveTemp", true);
                 }
-                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(BP, GBP + "saveTemp", true);
-                if (Directory.Exists(GBP + "Steam"))
-                { Directory.Delete(GBP + "Steam", true); }
-                Directory.Move(GBP + "saveTemp", GBP + "Steam");
+                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(backupDir, saveParentDir + "saveTemp", true);
+                if (Directory.Exists(saveParentDir + "Steam"))
+                { Directory.Delete(saveParentDir + "Steam", true); }
+                Directory.Move(saveParentDir + "saveTemp", saveParentDir + "Steam");
                 System.Windows.MessageBox.Show("Backup Restored!");
                 backup = true;
                 Reset();
@@ -295,24 +295,24 @@ namespace Community_Editor
         }
         void WindowsBackup(string foldername)
         {
-            string BP = "Backups\\" + foldername + "\\wgs";
-            string GBP = Path.GetFullPath(Path.Combine(WindowsDirectory, "..\\"));
+            string backupDir = "Backups\\" + foldername + "\\wgs";
+            string saveParentDir = Path.GetFullPath(Path.Combine(WindowsDirectory, "..\\"));
             //Is the backup folder there
-            if (string.IsNullOrEmpty(foldername) || (!Directory.Exists(BP)))
+            if (string.IsNullOrEmpty(foldername) || (!Directory.Exists(backupDir)))
             {
                 System.Windows.MessageBox.Show("That wgs folder doesn't exist!");
                 return;
             }
             try
             {
-                if (Directory.Exists(GBP + "wgsTemp"))
+                if (Directory.Exists(saveParentDir + "wgsTemp"))
                 {
-                    Directory.Delete(GBP + "wgsTemp", true);
+                    Directory.Delete(saveParentDir + "wgsTemp", true);
                 }
-                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(BP, GBP + "wgsTemp", true);
-                if (Directory.Exists(GBP + "wgs"))
-                { Directory.Delete(GBP + "wgs", true); }
-                Directory.Move(GBP + "wgsTemp", GBP + "wgs");
+                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(backupDir, saveParentDir + "wgsTemp", true);
+                if (Directory.Exists(saveParentDir + "wgs"))
+                { Directory.Delete(saveParentDir + "wgs", true); }
+                Directory.Move(saveParentDir + "wgsTemp", saveParentDir + "wgs");
                 System.Windows.MessageBox.Show("Backup Restored!");
                 backup = true;
                 Reset();
@@ -325,24 +325,24 @@ namespace Community_Editor
         }
         void EpicBackup(string foldername)
         {
-            string BP = "Backups\\" + foldername + "\\Epic";
-            string GBP = Path.GetFullPath(Path.Combine(SteamDirectory, "..\\"));
+            string backupDir = "Backups\\" + foldername + "\\Epic";
+            string saveParentDir = Path.GetFullPath(Path.Combine(SteamDirectory, "..\\"));
             //Is the backup folder there
-            if (string.IsNullOrEmpty(foldername) || (!Directory.Exists(BP)))
+            if (string.IsNullOrEmpty(foldername) || (!Directory.Exists(backupDir)))
             {
                 System.Windows.MessageBox.Show("That save folder doesn't exist!");
                 return;
             }
             try
             {
-                if (Directory.Exists(GBP + "saveTemp"))
+                if (Directory.Exists(saveParentDir + "saveTemp"))
                 {
-                    Directory.Delete(GBP + "saveTemp", true);
+                    Directory.Delete(saveParentDir + "saveTemp", true);
                 }
-                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(BP, GBP + "saveTemp", true);
-                if (Directory.Exists(GBP + "Epic"))
-                { Directory.Delete(GBP + "Epic", true); }
-                Directory.Move(GBP + "saveTemp", GBP + "Epic");
+                Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(backupDir, saveParentDir + "saveTemp", true);
+                if (Directory.Exists(saveParentDir + "Epic"))
+                { Directory.Delete(saveParentDir + "Epic", true); }
+                Directory.Move(saveParentDir + "saveTemp", saveParentDir + "Epic");
                 System.Windows.MessageBox.Show("Backup Restored!");
                 backup = true;
                 Reset();

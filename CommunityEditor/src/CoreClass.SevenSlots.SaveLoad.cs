@@ -398,7 +398,7 @@ namespace Community_Editor
         {
             // Relative to the working directory, the same place SaveFile writes its backups.
             var BackupDir = "Backups\\" + foldername + "\\Steam";
-            var WinAppEnv = Path.GetFullPath(Path.Combine(SteamDirectory, @"..\"));
+            var saveParentDir = Path.GetFullPath(Path.Combine(SteamDirectory, @"..\"));
             if (String.IsNullOrEmpty(foldername) || !Directory.Exists(BackupDir))
             {
                 MessageBox.Show("That save folder doesn't exist!");
@@ -408,23 +408,22 @@ namespace Community_Editor
             {
                 // The backup is copied to a temp folder first, and the live folder is deleted only
                 // after that copy succeeds. A failed copy then leaves the current saves untouched.
-                if (Directory.Exists(WinAppEnv + "saveTemp"))
+                if (Directory.Exists(saveParentDir + "saveTemp"))
                 {
-                    Directory.Delete(WinAppEnv + "saveTemp", true);
+                    Directory.Delete(saveParentDir + "saveTemp", true);
                 }
 
                 // Dotnet doesnt really have a good MV command so we have to do it this way
-                Microsoft.VisualBasic.Devices.Computer Srs = new Microsoft.VisualBasic.Devices.Computer();
                 // The true argument overwrites files that are already in the temp folder.
-                Srs.FileSystem.CopyDirectory(BackupDir, WinAppEnv + "saveTemp", true);
+                new Microsoft.VisualBasic.Devices.Computer().FileSystem.CopyDirectory(BackupDir, saveParentDir + "saveTemp", true);
 
-                if (Directory.Exists(WinAppEnv + "Steam"))
+                if (Directory.Exists(saveParentDir + "Steam"))
                 {
-                    Directory.Delete(WinAppEnv + "Steam", true);
+                    Directory.Delete(saveParentDir + "Steam", true);
                 }
 
                 // Move needs the target gone, which is why the live folder is deleted just before.
-                Directory.Move(WinAppEnv + "saveTemp", WinAppEnv + @"Steam");
+                Directory.Move(saveParentDir + "saveTemp", saveParentDir + @"Steam");
                 MessageBox.Show("Backup Restored!");
                 // Stop it from trying to reset db explorer on quit
                 backup = true;
@@ -439,7 +438,7 @@ namespace Community_Editor
         private void WindowsBackup(string foldername)
         {
             var BackupDir = "Backups\\" + foldername + "\\wgs";
-            var WinAppEnv = Path.GetFullPath(Path.Combine(WindowsDirectory, @"..\"));
+            var saveParentDir = Path.GetFullPath(Path.Combine(WindowsDirectory, @"..\"));
             if (String.IsNullOrEmpty(foldername) || !Directory.Exists(BackupDir))
             {
                 MessageBox.Show("That wgs folder doesn't exist!");
@@ -447,20 +446,19 @@ namespace Community_Editor
             }
             try
             {
-                if (Directory.Exists(WinAppEnv + "wgsTemp"))
+                if (Directory.Exists(saveParentDir + "wgsTemp"))
                 {
-                    Directory.Delete(WinAppEnv + "wgsTemp", true);
+                    Directory.Delete(saveParentDir + "wgsTemp", true);
                 }
 
-                Microsoft.VisualBasic.Devices.Computer Srs = new Microsoft.VisualBasic.Devices.Computer();
-                Srs.FileSystem.CopyDirectory(BackupDir, WinAppEnv + "wgsTemp", true);
+                new Microsoft.VisualBasic.Devices.Computer().FileSystem.CopyDirectory(BackupDir, saveParentDir + "wgsTemp", true);
 
-                if (Directory.Exists(WinAppEnv + "wgs"))
+                if (Directory.Exists(saveParentDir + "wgs"))
                 {
-                    Directory.Delete(WinAppEnv + "wgs", true);
+                    Directory.Delete(saveParentDir + "wgs", true);
                 }
 
-                Directory.Move(WinAppEnv + "wgsTemp", WinAppEnv + @"wgs");
+                Directory.Move(saveParentDir + "wgsTemp", saveParentDir + @"wgs");
                 MessageBox.Show("Backup Restored!");
                 // Stop it from trying to reset db explorer on quit
                 backup = true;
@@ -475,7 +473,7 @@ namespace Community_Editor
         private void EpicBackup(string foldername)
         {
             var BackupDir = "Backups\\" + foldername + "\\Epic";
-            var WinAppEnv = Path.GetFullPath(Path.Combine(SteamDirectory, @"..\"));
+            var saveParentDir = Path.GetFullPath(Path.Combine(SteamDirectory, @"..\"));
             if (String.IsNullOrEmpty(foldername) || !Directory.Exists(BackupDir))
             {
                 MessageBox.Show("That save folder doesn't exist!");
@@ -483,21 +481,20 @@ namespace Community_Editor
             }
             try
             {
-                if (Directory.Exists(WinAppEnv + "saveTemp"))
+                if (Directory.Exists(saveParentDir + "saveTemp"))
                 {
-                    Directory.Delete(WinAppEnv + "saveTemp", true);
+                    Directory.Delete(saveParentDir + "saveTemp", true);
                 }
 
                 // Dotnet doesnt really have a good MV command so we have to do it this way
-                Microsoft.VisualBasic.Devices.Computer Srs = new Microsoft.VisualBasic.Devices.Computer();
-                Srs.FileSystem.CopyDirectory(BackupDir, WinAppEnv + "saveTemp", true);
+                new Microsoft.VisualBasic.Devices.Computer().FileSystem.CopyDirectory(BackupDir, saveParentDir + "saveTemp", true);
 
-                if (Directory.Exists(WinAppEnv + "Epic"))
+                if (Directory.Exists(saveParentDir + "Epic"))
                 {
-                    Directory.Delete(WinAppEnv + "Epic", true);
+                    Directory.Delete(saveParentDir + "Epic", true);
                 }
 
-                Directory.Move(WinAppEnv + "saveTemp", WinAppEnv + @"Epic");
+                Directory.Move(saveParentDir + "saveTemp", saveParentDir + @"Epic");
                 MessageBox.Show("Backup Restored!");
                 // Stop it from trying to reset db explorer on quit
                 backup = true;
@@ -675,11 +672,10 @@ namespace Community_Editor
             try
             {
                 // Work out where the save is stored and copy it to a backup
-                Microsoft.VisualBasic.Devices.Computer RealHonest = new Microsoft.VisualBasic.Devices.Computer();
                 // The name ends in a store letter, S, W or E, that LoadBackup reads back. Steam
                 // and Epic backups also get a store subfolder, matching the Backups\name\Steam and
                 // \Epic paths the restore methods expect.
-                RealHonest.FileSystem.CopyDirectory(Backupfolder, @"Backups/" + DateTime.Now.ToString("MM-dd-yyyy @ HH-mm-ss") + " " + (Backupfolder.Contains("Steam\\") ? "S/Steam" : (Backupfolder.EndsWith(@"AppData\") ? "W" : "E/Epic"))); // Backup folder
+                new Microsoft.VisualBasic.Devices.Computer().FileSystem.CopyDirectory(Backupfolder, @"Backups/" + DateTime.Now.ToString("MM-dd-yyyy @ HH-mm-ss") + " " + (Backupfolder.Contains("Steam\\") ? "S/Steam" : (Backupfolder.EndsWith(@"AppData\") ? "W" : "E/Epic"))); // Backup folder
                 MessageBox.Show("Save folder backed up");
                 // Update our list of folders
                 OnPropertyChanged(nameof(Subdirs));

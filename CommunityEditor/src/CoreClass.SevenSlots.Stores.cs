@@ -51,8 +51,8 @@ namespace Community_Editor
             set
             {
                 if (string.Equals(ClassInd, value, StringComparison.Ordinal)) return;
-                SaveObject done = CarClass.FirstOrDefault(x => x.Value == value);
-                if (done == null)
+                SaveObject item = CarClass.FirstOrDefault(x => x.Value == value);
+                if (item == null)
                 {
                     // The stat holds a position in CarClass, not an entry's Index. Count is read
                     // before Add, so it equals the position the new entry will take. With 5
@@ -62,7 +62,7 @@ namespace Community_Editor
                     // values have gaps, this can differ from its list position.
                     CarClass.Add(new SaveObject() { Index = CarClass.Max(x => x.Index) + 1, PropertyName = "VehicleClasses", PropertyType = "AssetObjectProperty", Value = value });
                 }
-                else CarObj.TheStats[0].Value = Convert.ToString(CarClass.IndexOf(done));
+                else CarObj.TheStats[0].Value = Convert.ToString(CarClass.IndexOf(item));
                 OnPropertyChanged("TheCars");
                 OnPropertyChanged("ClassInd");
             }
@@ -75,15 +75,15 @@ namespace Community_Editor
         /// </summary>
         private void DeleteCar()
         {
-            SaveObject done = CarClass.Where(x => x.Value == "Null").FirstOrDefault();
-            if (done == null)
+            SaveObject item = CarClass.Where(x => x.Value == "Null").FirstOrDefault();
+            if (item == null)
             {
                 // Count is read before the "Null" entry is added, so the stat matches that entry's
                 // position.
                 CarObj.TheStats[0].Value = Convert.ToString(CarClass.Count);
                 CarClass.Add(new SaveObject() { Index = CarClass.Max(x => x.Index) + 1, PropertyName = "VehicleClasses", PropertyType = "AssetObjectProperty", Value = "Null" });
             }
-            else CarObj.TheStats[0].Value = Convert.ToString(CarClass.IndexOf(done));
+            else CarObj.TheStats[0].Value = Convert.ToString(CarClass.IndexOf(item));
             OnPropertyChanged("TheCars");
         }
         public ICommand RepCar => new RelayCommand(RepairCar, false);
@@ -223,8 +223,7 @@ namespace Community_Editor
                 Pirate("1");
                 return;
             }
-            bool[] check = new bool[] { win, steam, epic };
-            if (check.Count(x => x) > 1) MultiStore = Visibility.Visible;
+            if (new[] { win, steam, epic }.Count(x => x) > 1) MultiStore = Visibility.Visible;
             // && binds tighter than ||. A store is taken directly when it is the only one
             // installed, or when it matches the saved Store and SaveChoice is set. Windows is
             // tried first, then Steam, then Epic.
